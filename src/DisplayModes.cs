@@ -55,5 +55,6 @@ namespace com.sap.nw.nwbc.config {
         vi,
         zh,
         zf,
+        FOLLOW_LOGON_SCREEN,
     }
 }

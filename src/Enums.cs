@@ -160,7 +160,8 @@ namespace com.sap.nw.nwbc.config
         CONNECTION = 0,
         SHORTCUT = 1,
         LINK = 2,
-        UNKOWN = 3
+        UNKOWN = 3,
+        OTHERS = 4
     }
 
     /// <summary>
@@ -174,7 +175,9 @@ namespace com.sap.nw.nwbc.config
         AutoNwbc,
         AutoSapgui,
         AutoExternal,
-        AutoDontInherit
+        AutoDontInherit,
+        Edge,
+        None
     }
 
     public enum SearchCanvasAppType

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using com.sap.nw.nwbc.plugin_api;
-using com.sap.nw.nwbc.util.trace.ambit.Ambits;
+using static com.sap.nw.nwbc.util.trace.ambit.Ambits;
 using com.sap.nw.nwbc.util.trace;
 
 namespace com.sap.nw.nwbc.config.ServiceLandscape

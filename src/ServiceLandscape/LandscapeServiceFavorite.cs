@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 
 using com.sap.nw.nwbc.plugin_api;
 using com.sap.nw.nwbc.util.trace;

@@ -364,7 +364,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
         /// IsEnabled defaults to true. Like SortPriority, it is marked non-persistent, so neither
         /// value is written when the landscape is saved.
         /// </summary>
-        [DefaultValue((bool?)true)]
+        [DefaultValue(true)]
         [IsNonPersistent]
         [PropertyID(CfgEnums.NWBC_PROPERTY_SHELL_SP_ISENABLED)]
         public bool? IsEnabled { get; set; }

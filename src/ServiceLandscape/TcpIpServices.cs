@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml.XPath;
 
 using com.sap.nw.nwbc.util.trace;
-using com.sap.nw.nwbc.util.trace.ambit.Ambits;
+using static com.sap.nw.nwbc.util.trace.ambit.Ambits;
 
 namespace com.sap.nw.nwbc.config.ServiceLandscape
 {
