@@ -839,32 +839,13 @@ namespace com.sap.nw.nwbc.config
                 }
 
                 var configurationTypes = types
-                    .Where(type => typeof(ConfigurationObject).IsAssignableFrom(type))
+                    .Where(IsConfigurationType)
                     .OrderBy(type => type == typeof(ConfigurationObject) ? 0 : type == typeof(CfgSingleOptions) ? 1 : 2)
                     .ThenBy(type => type.FullName, StringComparer.Ordinal);
 
-                const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
                 foreach (var type in configurationTypes)
                 {
-                    foreach (var property in type.GetProperties(flags))
-                    {
-                        var attribute = property.GetCustomAttributes(typeof(plugin_api.PropertyID), true)
-                            .OfType<plugin_api.PropertyID>().FirstOrDefault();
-                        var id = ToIdNumber(attribute?.Value);
-                        if (!id.HasValue)
-                        {
-                            continue;
-                        }
-
-                        if (!map.TryGetValue(id.Value, out var known))
-                        {
-                            map.Add(id.Value, property);
-                        }
-                        else if (known.Name != property.Name)
-                        {
-                            Log.Warn("Property id " + id.Value + " is used by " + known.Name + " and " + property.Name);
-                        }
-                    }
+                    AddPropertiesOfType(type, map);
                 }
             }
             catch (Exception e)
@@ -873,6 +854,50 @@ namespace com.sap.nw.nwbc.config
             }
 
             return map;
+        }
+
+        private static bool IsConfigurationType(Type type)
+        {
+            try
+            {
+                return typeof(ConfigurationObject).IsAssignableFrom(type);
+            }
+            catch (Exception)
+            {
+                // A type whose field types cannot be loaded on this runtime.
+                return false;
+            }
+        }
+
+        private static void AddPropertiesOfType(Type type, Dictionary<long, PropertyInfo> map)
+        {
+            try
+            {
+                const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+                foreach (var property in type.GetProperties(flags))
+                {
+                    var attribute = property.GetCustomAttributes(typeof(plugin_api.PropertyID), true)
+                        .OfType<plugin_api.PropertyID>().FirstOrDefault();
+                    var id = ToIdNumber(attribute?.Value);
+                    if (!id.HasValue)
+                    {
+                        continue;
+                    }
+
+                    if (!map.TryGetValue(id.Value, out var known))
+                    {
+                        map.Add(id.Value, property);
+                    }
+                    else if (known.Name != property.Name)
+                    {
+                        Log.Warn("Property id " + id.Value + " is used by " + known.Name + " and " + property.Name);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Log.Warn("Properties of " + type.FullName + " could not be read: " + e.Message);
+            }
         }
 
         private static PropertyInfo GetPropertyInfo(CfgEnums id)
