@@ -21,11 +21,11 @@ namespace com.sap.nw.nwbc.config
 			int num = 1;
 			if (CanvasAppType is string)
 			{
-				// TryParse sets num to 0 when it fails, so an unparsable string gives 0, not the
-				// initial 1, even though a warning is logged.
+				// TryParse sets num to 0 when it fails, so the fallback 1 is set again.
 				if (!int.TryParse((string)CanvasAppType, out num))
 				{
-					Log.Warn("Conversion to LsapiNavMode failed: " + CanvasAppType);
+					num = 1;
+					Log.Warn("Conversion to SearchCanvasAppType failed: " + CanvasAppType);
 				}
 			}
 			else if (CanvasAppType is int)
