@@ -50,9 +50,9 @@ namespace com.sap.nw.nwbc.config
         public static string GetTranslatedKeyGesture(Key key, ModifierKeys modifiers)
         {
             StringBuilder build = new StringBuilder();
-            // Modifiers are always written in the order Ctrl, Shift, Alt, each followed by "+", so
-            // Ctrl+Shift+S gives the translated "Control+Shift+S" whatever order the flags were
-            // set in.
+            // Modifiers are always written in the order Ctrl, Shift, Alt, Windows, each followed by
+            // "+", so Ctrl+Shift+S gives the translated "Control+Shift+S" whatever order the flags
+            // were set in.
             if ((modifiers & ModifierKeys.Control) != 0)
             {
                 // The left-hand entries serve as the modifier labels, since ModifierKeys does not
@@ -68,6 +68,12 @@ namespace com.sap.nw.nwbc.config
             if ((modifiers & ModifierKeys.Alt) != 0)
             {
                 build.Append(Translation.Get(Mapping[Key.LeftAlt]) + "+");
+            }
+
+            // No text id exists for it, so it keeps its enum name, as untranslated keys do.
+            if ((modifiers & ModifierKeys.Windows) != 0)
+            {
+                build.Append(ModifierKeys.Windows + "+");
             }
 
             // Digit keys D0..D9 are named "D" plus the digit, so dropping the first character
