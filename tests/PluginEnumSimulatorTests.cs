@@ -74,6 +74,11 @@ namespace com.sap.nw.nwbc.config.tests
                 "<Service type=\"NWBC\" uuid=\"u-2\" name=\"SelfRef\" msid=\"u-2\"/>" +
                 "</Services></Landscape>");
             var dialogField = typeof(NwbcConfiguration).GetField("_dialogInterface", BindingFlags.NonPublic | BindingFlags.Instance);
+            // Drops a document loaded before (here or by another test), so the load reads its file.
+            Action forgetDocument = () => typeof(LandscapeAccessor)
+                .GetMethod("ResetLandscapeAsXDocument", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(LandscapeLocal.Instance, null);
+            forgetDocument();
             TestContentSimulator.UseSimulator = true;
             LandscapeFileSimulator.Instance.SetPathToSimulationContent(LandscapeSimulationType.Landscape, file);
             dialogField.SetValue(NwbcConfiguration.Instance, new MessageBoxSimulator());
@@ -91,9 +96,7 @@ namespace com.sap.nw.nwbc.config.tests
                 dialogField.SetValue(NwbcConfiguration.Instance, null);
                 LandscapeFileSimulator.Instance.Reset();
                 TestContentSimulator.UseSimulator = false;
-                // Drop the simulated document, so a later load reads the real file again.
-                typeof(LandscapeAccessor).GetMethod("ResetLandscapeAsXDocument", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(LandscapeLocal.Instance, null);
+                forgetDocument();
                 LandscapeLocal.Instance.Services.Clear();
             }
         }
