@@ -423,7 +423,7 @@ namespace com.sap.nw.nwbc.config
         /// <summary>The logon pad tree file in the common folder.</summary>
         public static string SapLogonTreeFilePath => Path.Combine(GetSapCommonPath(), SapLogonTreeFileName);
 
-        /// <summary>Local landscape file as loaded, else the default one in the common folder.</summary>
+        /// <summary>Local landscape file as loaded, else the one the next load reads (where its backups go).</summary>
         public static string LandscapeLocalCommonFolderPath
         {
             get
@@ -441,7 +441,7 @@ namespace com.sap.nw.nwbc.config
                     Log.LogException(e, "Local landscape path could not be read");
                 }
 
-                return Path.Combine(GetSapCommonPath(), LandscapeLocalFileName);
+                return ToLocalFilePath(GetLandscapeLocalFilePath().Result);
             }
         }
 

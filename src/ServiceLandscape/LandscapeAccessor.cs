@@ -1410,7 +1410,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
       {
        (object) "Execute migration check by SAP GUI migration tool"
       });
-     var migrationResult = LandscapeMigrationTool.ExecuteLandscapeMigrationCheck();
+     var migrationResult = SAPGUILandscapeTools.ExecuteLandscapeMigrationCheck();
      Log.Verbose(new object[1]
       {
        (object) ("Migration check returns : " + migrationResult.ToString())

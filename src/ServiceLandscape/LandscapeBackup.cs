@@ -92,6 +92,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 				WorkspaceItem workspaceItemByServiceId = GetWorkspaceItemByServiceId(service2.GUID);
 				if (workspaceItemByServiceId != null && !AreBothItemsFromSameWorkspaceStructure(workspaceItem, workspaceItemByServiceId))
 				{
+					// The element keeps its place in the file; Save finds it by GUID.
+					CfgUtil.GetServiceAsXElementByGuid(service.GUID, LandscapeLocal.Instance.LandscapeAsXDocument?.Root?.Element("Services"))?.SetAttributeValue("uuid", service2.GUID);
 					service.GUID = service2.GUID;
 					workspaceItem.ServiceId = service2.GUID;
 				}
