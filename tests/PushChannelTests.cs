@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading;
 using com.sap.nw.nwbc.model.api;
 using Xunit;
 
@@ -80,7 +79,7 @@ namespace com.sap.nw.nwbc.config.tests
                 Assert.True(output.Wait(20000) && server.WaitForExit(20000));
                 Assert.Contains("Cookie: MYSAPSSO2=ticket", output.Result);
                 Assert.Contains("client sent: message to push channel", output.Result);
-                for (int i = 0; i < 100 && dialog.Texts.Count < 2; i++) Thread.Sleep(50);
+                // The server ends only after the client closed, which it does after the last box.
                 Assert.Contains("System Message: Server down\nat noon\n", dialog.Texts);
                 Assert.Contains("System Message: Back up\n\n", dialog.Texts);
             }
