@@ -1,4 +1,4 @@
-// Stand-in for the back-end server's push channel (ABAP Push Channel app nwbc_apc), which the
+// Stand-in for the back-end server's push channel (the push-channel app nwbc_apc), which the
 // client's PushChannel.ConnectToApc opens as wss://<host>:<port>/sap/bc/apc/sap/nwbc_apc.
 // Serves one client on 127.0.0.1 over TLS: accepts the WebSocket at that path, pushes each system
 // message of the given JSON array file as one JSON text frame (keys MESSAGE1..3, SERVER_NAME, ...),
