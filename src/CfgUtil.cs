@@ -482,7 +482,8 @@ namespace com.sap.nw.nwbc.config
         /// <summary>Global landscape path or URL ("" when none); Key tells whether it must be copied to the common folder.</summary>
         public static Task<KeyValuePair<bool, string>> GetLandscapeGlobalFilePath()
         {
-            var configured = ReadPathOption(CfgEnums.NWBC_PROPERTY_ADMIN_CONFIG_FILE_PATH);
+            // A file: URI becomes a local path: the landscape loader reads only paths and URLs.
+            var configured = ConvertUtils.ConvertStringToPath(ReadPathOption(CfgEnums.NWBC_PROPERTY_ADMIN_CONFIG_FILE_PATH));
             if (!configured.IsSet())
             {
                 return Task.FromResult(new KeyValuePair<bool, string>(false, string.Empty));
@@ -627,10 +628,10 @@ namespace com.sap.nw.nwbc.config
             }
         }
 
-        /// <summary>Expiry window of cached landscapes in hours; "" as no option exists for it.</summary>
+        /// <summary>Expiry window of cached landscapes in hours (config entry); "" when not set.</summary>
         public static string GetLandscapeCacheExpiryPeriod()
         {
-            return string.Empty;
+            return ConfigManager.Instance.ReadValue<string>(ConfigEntry.LandscapeCacheExpiryPeriod) ?? string.Empty;
         }
 
         #endregion

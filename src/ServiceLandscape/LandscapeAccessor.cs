@@ -314,6 +314,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  
  public virtual void DeleteWorkspaceItem(WorkspaceItem item, WorkspaceNode parentNode)
  {    
+  CfgUtil.DeleteWorkspaceItemFromXDocument(item);
   parentNode.ItemsInternal.Remove(item);
   DeleteService(Landscape.Instance.GetServiceById(item.ServiceId));
  }
@@ -373,8 +374,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     .FirstOrDefault((delegate(Workspace ws) { return (ws.Name.ToLowerInvariant().Equals(name.ToLowerInvariant())); }));
 
   if (workspace == null) {
-   workspace = new Workspace(name);
-   Workspaces.Add(workspace);
+   workspace = AddWorkspace(name);
   }
 
   return workspace;
@@ -468,7 +468,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
    }
 
    foreach (var landscapeService in ServiceTemplates) {
-    if (landscapeService != null && landscapeService.Name != null &&
+    if (landscapeService != null && landscapeService.GUID != null &&
         landscapeService.GUID.ToLowerInvariant().Equals(id.ToLowerInvariant())) {
      return landscapeService;
     }
@@ -870,8 +870,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  }
 
  /// <summary>
- /// Hidden is only ever set to "1"; an item that becomes visible again keeps any hidden attribute
- /// already in the file.
+ /// Writes the item's own hidden flag, not the computed Hidden. Hidden is only ever set to "1"; an
+ /// item that becomes visible again keeps any hidden attribute already in the file.
  /// </summary>
  private static void AppendWorkspaceItemsToXmlDocument(List<WorkspaceItem> items, XElement elementParent) {
   if (elementParent == null)
@@ -894,7 +894,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
    if (item.ServiceId.IsSet()) {
     parentXdoc.SetAttributeValue("serviceid", item.ServiceId);
    }
-   if (item.Hidden) {
+   if (item._hidden) {
     parentXdoc.SetAttributeValue("hidden", "1");
    }
 
@@ -1075,7 +1075,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     serviceXml.SetAttributeValue("shortcut_string", landscapeService.ShortcutString);
    }
    if (landscapeService.LinkTo.IsSet()) {
-    serviceXml.SetAttributeValue("link", landscapeService.ShortcutString);
+    serviceXml.SetAttributeValue("link", landscapeService.LinkTo);
    }
    if (landscapeService.EncodingID.IsSet()) {
     serviceXml.SetAttributeValue("encodingid", landscapeService.EncodingID);
@@ -2029,10 +2029,8 @@ landscapeFilePath = landscapeFilePath.Trim();
    return;
   }
 
-  // The search runs on the local landscape, while the service to remove is looked up on this
-  // instance.
   while (LandscapeLocal.Instance.GetServiceById(landscapeService.GUID) != null) {
-   LandscapeService service = GetServiceById(landscapeService.GUID);
+   LandscapeService service = LandscapeLocal.Instance.GetServiceById(landscapeService.GUID);
    CfgUtil.DeleteServiceFromXDocument(service);
    LandscapeLocal.Instance.Services.Remove(service);
 

@@ -212,6 +212,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
             {
                 Instance.Services.Clear();
             }
+            IncludesInternal.Clear();
             string landscapeFilePath = await CfgUtil.GetLandscapeLocalFilePath();
             _landscapeFilePath = landscapeFilePath;
             ResetLandscapeAsXDocument();

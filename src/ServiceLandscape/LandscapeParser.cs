@@ -501,6 +501,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 {
                     FillServiceSidePanelWithProperties(service as LandscapeServiceSidePanel, serviceAsXElement);
                 }
+                else if (type.ToLowerInvariant().Equals(LandscapeServiceType.FIORI.ToString().ToLowerInvariant()) && service is LandscapeServiceFiori)
+                {
+                    FillServiceFioriWithProperties(service as LandscapeServiceFiori, serviceAsXElement);
+                }
                 else if (type.ToLowerInvariant().Equals(LandscapeServiceType.PORTAL.ToString().ToLowerInvariant()) && service is LandscapeServiceNwbc)
                 {
                     FillServiceNwbcWithProperties(service as LandscapeServiceNwbc, serviceAsXElement);
@@ -606,6 +610,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     {
                         case "uuid":
                             service.GUID = attribute.Value;
+                            service.User = Settings.INSTANCE.Fetch(service.GUID, "", Settings.ConnectionUsers);
                             break;
                         case "name":
                         case "title":
@@ -788,23 +793,23 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
                         case "encoding_id":
                         case "encodingid":
-                            service.ShortcutString = attribute.Value;
+                            service.EncodingID = attribute.Value;
                             break;
                         case "utf_8_off":
                         case "uncoff":
-                            service.ShortcutString = attribute.Value;
+                            service.Utf8Off = true;
                             break;
                         case "origin":
-                            service.ShortcutString = attribute.Value;
+                            service.Origin = attribute.Value;
                             break;
                         case "codepage_index":
-                            service.ShortcutString = attribute.Value;
+                            service.CodepageIndex = attribute.Value;
                             break;
                         case "codepage":
-                            service.ShortcutString = attribute.Value;
+                            service.SapCpg = attribute.Value;
                             break;
                         case "database":
-                            service.ShortcutString = attribute.Value;
+                            service.Database = attribute.Value;
                             break;
                         // A non-numeric or overflowing sncop value is logged and SNC choice falls
                         // back to 0.

@@ -15,7 +15,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     {
         private string _guid;
         private string _timestamp;
-        private bool _hidden = false;
+        internal bool _hidden = false;
         private string _serviceId;
         private string _memo;
         private bool _isReadOnly;
@@ -79,15 +79,13 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
             {
                 return _isReadOnly;
             }
-            // Whatever value is set, the matching service is always marked read-only; setting
-            // false never makes it writable again.
             set
             {
                 _isReadOnly = value;
                 LandscapeService service = CorrespondingService();
                 if (service != null)
                 {                    
-                    service.IsReadOnly = true;                    
+                    service.IsReadOnly = value;                    
                 }
             }
         }
@@ -197,9 +195,6 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
         internal WorkspaceItem Clone()
         {
             WorkspaceItem result = (WorkspaceItem)this.MemberwiseClone();
-            // Runs before ServiceId is changed, so this setter still marks the original service
-            // read-only.
-            result.IsReadOnly = false;
             result.GUID = System.Guid.NewGuid().ToString();
             LandscapeService ls = CorrespondingService()?.Clone();
             if (ls == null)
@@ -207,6 +202,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 return null; // this result will be ignored in method CfgUtil.DuplicateWorkspaceItem.
             }
             result.ServiceId = ls.GUID;
+            result.IsReadOnly = false;
             ls.IsReadOnly = false;
             ls.ToBeSaved = true;
 

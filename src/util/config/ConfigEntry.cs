@@ -10,6 +10,9 @@ namespace com.sap.nw.nwbc.util.config
         NWBC_CFG_SHOW_INVISIBLE_PROPERTIES,
 
         /// <summary>bool: the external landscape migration check is skipped.</summary>
-        DontUseSapGuiMigrationTool
+        DontUseSapGuiMigrationTool,
+
+        /// <summary>string: hours a cached remote landscape is used without asking its server.</summary>
+        LandscapeCacheExpiryPeriod
     }
 }
