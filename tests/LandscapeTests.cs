@@ -223,6 +223,7 @@ namespace com.sap.nw.nwbc.config.tests
             var ws = L.AddWorkspace("Second");
             var copy = ws.CopyItem(L.GetWorkspaceItemById("i2"), ws);
             Assert.False(L.GetServiceById("g1").IsReadOnly);
+            Assert.False(copy.CorrespondingService().IsReadOnly);
             local.MoveItem(L.GetWorkspaceItemById("i1"), ws);
             folder.MoveNode(L.GetWorkspaceNodeById("nd2"), ws);
             L.DeleteWorkspaceItem(L.GetWorkspaceItemById("i3"), folder);
@@ -311,8 +312,9 @@ namespace com.sap.nw.nwbc.config.tests
         {
             // Only the local file: the admin service behind item i5 is not loaded at save time.
             File.WriteAllText(_local, File.ReadAllText(_local).Replace("<Item uuid=\"i2\"", "<Item uuid=\"i5\" serviceid=\"gn1\"/><Item uuid=\"i2\""));
-            Paths(_local, null);
+            Paths(_local, Path.Combine(_dir, "missing.xml"));
             await Reload();
+            Assert.Null(L.GetServiceById("gn1"));
             ((LandscapeServiceFiori)L.GetServiceById("f1")).User = "FIORIUSER";
             ((LandscapeServiceSapGui)L.GetServiceById("g1")).LinkTo = "g2";
             L.Save();
