@@ -605,14 +605,10 @@ namespace com.sap.nw.nwbc.config
          PropertyID(CfgEnums.NWBC_PROPERTY_TRACE_NOTIFICATION), CanBeChangedByUser, CanBeSynchronized]
         public NotificationsMode? TraceNotificationMode { get; set; }
 
-        /// <summary>
-        /// Width and height defaults of 550 and 605 are declared as ints but stored in nullable
-        /// doubles.
-        /// </summary>
-        [DefaultValue(550), PropertyID(CfgEnums.NWBC_PROPERTY_LOGIN_SCREEN_WIDTH)]
+        [DefaultValue(550.0), PropertyID(CfgEnums.NWBC_PROPERTY_LOGIN_SCREEN_WIDTH)]
         public double? LoginScreenWidth { get; set; }
 
-        [DefaultValue(605), PropertyID(CfgEnums.NWBC_PROPERTY_LOGIN_SCREEN_HEIGHT)]
+        [DefaultValue(605.0), PropertyID(CfgEnums.NWBC_PROPERTY_LOGIN_SCREEN_HEIGHT)]
         public double? LoginScreenHeight { get; set; }
 
         [DefaultValue(true), PropertyID(CfgEnums.NWBC_PROPERTY_HANDLE_APP_PROTOCOLS_DIRECTLY)]

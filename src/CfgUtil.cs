@@ -215,31 +215,9 @@ namespace com.sap.nw.nwbc.config
             return labels != null ? new Dictionary<Enum, string>(labels) : null;
         }
 
-        /// <summary>Label of an enum choice; other values unchanged, whole numbers widened for double properties.</summary>
+        /// <summary>The value unchanged: enum choices are labelled with their member names, so typed reads get the enum itself.</summary>
         public static object GetPredifinedValueByEnum(CfgEnums id, object value)
         {
-            if (value == null)
-            {
-                return null;
-            }
-
-            if (value is Enum enumValue)
-            {
-                var labels = GetLabels(id);
-                if (labels != null && labels.TryGetValue(enumValue, out var label))
-                {
-                    return label;
-                }
-
-                return value;
-            }
-
-            var property = GetPropertyInfo(id);
-            if (property != null && GetCoreType(property.PropertyType) == typeof(double) && IsWholeNumber(value))
-            {
-                return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            }
-
             return value;
         }
 
@@ -956,12 +934,6 @@ namespace com.sap.nw.nwbc.config
         private static Type GetCoreType(Type type)
         {
             return Nullable.GetUnderlyingType(type) ?? type;
-        }
-
-        private static bool IsWholeNumber(object value)
-        {
-            return value is int || value is long || value is short || value is byte
-                || value is uint || value is ulong || value is ushort || value is sbyte;
         }
 
         private static bool IsNumericType(Type type)

@@ -239,15 +239,14 @@ namespace com.sap.nw.nwbc.config
 
         /// <summary>
         /// Normalizes raw override or admin values to the target property type. Only bool and
-        /// double? are converted; every other type passes through unchanged. A null value reaching
-        /// the bool branch throws on ToString.
+        /// double? are converted; every other type, and null, passes through unchanged.
         /// </summary>
         private object Convert(object value, CfgEnums propertyID)
         {
             var objectType = this.GetType();
             var property = objectType.GetProperty(CfgUtil.GetMemberNameByPropertyID(propertyID));
 
-            if (property == null)
+            if (property == null || value == null)
             {
                 return value;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -1220,7 +1221,7 @@ namespace com.sap.nw.nwbc.config
                                 }
                                 else
                                 {
-                                    singleSettings.Fontsize = Convert.ToDouble(queryItem.Value);
+                                    singleSettings.Fontsize = Convert.ToDouble(queryItem.Value, CultureInfo.InvariantCulture);
                                 }
 
                                 ParseSingleOptionAttributes(queryItem,
@@ -1648,8 +1649,8 @@ namespace com.sap.nw.nwbc.config
                 }
             }
 
-            return underlyingType == null ? Convert.ChangeType(input, type) :
-                input == null || input == "" ? null : Convert.ChangeType(input, underlyingType);
+            return underlyingType == null ? Convert.ChangeType(input, type, CultureInfo.InvariantCulture) :
+                input == null || input == "" ? null : Convert.ChangeType(input, underlyingType, CultureInfo.InvariantCulture);
         }
 
        
@@ -1743,7 +1744,7 @@ namespace com.sap.nw.nwbc.config
                             break;
                         case "Visible":
                         case "visible":
-                            if (attribute.Value.ToBool(false))
+                            if (!attribute.Value.ToBool(true))
                             {
                                 SetSingleOptionsByAdmin(propertyId, CfgUtil.CustomAttributeID.IsNonVisible, true);
                             }
@@ -1983,13 +1984,13 @@ namespace com.sap.nw.nwbc.config
                 try
                 {
                     var value = property.GetValue(cfgObject, null);
-                    // String arrays are joined with commas, for example ["a","b"] becomes "a,b".
+                    // Arrays are joined with commas, for example ["a","b"] becomes "a,b".
                     // This mirrors the split and trim done when the file is read.
-                    if (value is string[])
+                    if (value is Array)
                     {
                         var strArrayValue = "";
                         var first = true;
-                        foreach (var str in (string[]) value)
+                        foreach (var str in (Array) value)
                         {
                             if (first)
                             {
@@ -2024,7 +2025,7 @@ namespace com.sap.nw.nwbc.config
                         var childProperty = elementParent.Element(property.Name);
                         if (childProperty != null)
                         {
-                            childProperty.Value = value.ToString();
+                            childProperty.SetValue(value);
                         }
                         else
                         {
@@ -2397,7 +2398,7 @@ namespace com.sap.nw.nwbc.config
             }
             else
             {
-                result = _dialogInterface.Show(title, message, MessageIcon.Error, true, button1Label, button1Label, button2Label).Equals(DialogResult.Cancel);
+                result = _dialogInterface.Show(title, message, MessageIcon.Error, true, button1Label, button1Label, button2Label).Equals(button2Label);
             }
 
             if (result)
