@@ -1649,7 +1649,7 @@ namespace com.sap.nw.nwbc.config
                 }
             }
 
-            return underlyingType == null ? Convert.ChangeType(input, type, CultureInfo.InvariantCulture) :
+            return underlyingType == null ? Convert.ChangeType(input, type) :
                 input == null || input == "" ? null : Convert.ChangeType(input, underlyingType, CultureInfo.InvariantCulture);
         }
 

@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using com.sap.nw.nwbc.config.ServiceLandscape;
@@ -147,6 +146,7 @@ namespace com.sap.nw.nwbc.config.tests
         [Fact]
         public void OptionFilesAreReadIntoSingleChromiumAndBrowserOptions()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Assert.False(LoadRemote());
             Load(NwbcOptionsFileType.NWBC_ADMIN_FILE, Write(Admin));
             Assert.False(File.Exists(CfgUtil.UserConfigFilePath));
@@ -181,7 +181,10 @@ namespace com.sap.nw.nwbc.config.tests
         [Fact]
         public void RemoteOptionsComeFromUrlOrFileAndAreCached()
         {
-            var port = 20000 + new Random().Next(20000);
+            var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
             var url = "http://127.0.0.1:" + port + "/opts.xml";
             var gets = 0;
             var stamp = "Mon, 01 Jan 2024 00:00:00 GMT";
@@ -346,6 +349,11 @@ namespace com.sap.nw.nwbc.config.tests
 
             Assert.True(Cfg.IsConfigFileAccessible(out var message));
             Assert.Contains(CfgUtil.UserConfigFilePath, message);
+            Set("_isConfigFileAccessible", null);
+            File.Delete(CfgUtil.UserConfigFilePath);
+            Directory.CreateDirectory(CfgUtil.UserConfigFilePath);
+            Assert.False(Cfg.IsConfigFileAccessible(out message));
+            Directory.Delete(CfgUtil.UserConfigFilePath);
         }
 
         // Job 5: Save writes file and .bak; numbers (any culture), lists and enums read back; registry options; failures.
