@@ -239,6 +239,7 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal(new[] { copy.ServiceId, "n1" }, L.GetWorkspaceByName("Second").ItemsInternal.Select(i => i.ServiceId));
             Assert.Equal("i2", L.GetWorkspaceItemByServiceId("g1").GUID);
             Assert.Null(L.GetWorkspaceItemById("i3"));
+            Assert.Null(L.GetServiceById("sp1"));
             Assert.NotNull(L.GetWorkspaceByName("Second").NodesInternal.Single(n => n.GUID == "nd2"));
 
             L.DeleteConnectionUsers();
@@ -273,6 +274,7 @@ namespace com.sap.nw.nwbc.config.tests
             await LandscapeLocal.Instance.ResetIfNeeded();
             Assert.True(new LandscapeAccessProxyService().ResetWasDone);
             Assert.Equal("Erp Changed", L.GetServiceById("n1").Name);
+            Assert.Equal(2, L.WebDispatchers.Count());
             Assert.Equal(1, Count("inc1"));
         }
 

@@ -2007,6 +2007,7 @@ landscapeFilePath = landscapeFilePath.Trim();
  /// AddService ignores a service already in the list.
  /// </summary>
  public void RemoveService(LandscapeServiceSearchProvider service) {
+  CfgUtil.DeleteServiceFromXDocument(service);
   if (LandscapeLocal.Instance.Services.Contains(service))
    LandscapeLocal.Instance.Services.Remove(service);
  }

@@ -186,6 +186,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
         public override IEnumerable<MessageServer> MessageServers => null;
 
+        public override IEnumerable<WebDispatcher> WebDispatchers => null;
+
         internal override List<Router> RoutersInternal => null;
 
         public void SetAllWorkspacesAsReadOnly()
