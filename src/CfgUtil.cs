@@ -318,27 +318,13 @@ namespace com.sap.nw.nwbc.config
                         return;
                     }
 
-                    switch (kind)
+                    if (kind == Win32RegistryValueKind.DWord)
                     {
-                        case Win32RegistryValueKind.DWord:
-                            key.SetValue(keyName, (int)ToRegistryNumber(value), kind);
-                            break;
-                        case Win32RegistryValueKind.QWord:
-                            key.SetValue(keyName, ToRegistryNumber(value), kind);
-                            break;
-                        case Win32RegistryValueKind.MultiString:
-                            key.SetValue(keyName, new[] { value }, kind);
-                            break;
-                        case Win32RegistryValueKind.Binary:
-                            key.SetValue(keyName, Encoding.UTF8.GetBytes(value), kind);
-                            break;
-                        case Win32RegistryValueKind.String:
-                        case Win32RegistryValueKind.ExpandString:
-                            key.SetValue(keyName, value, kind);
-                            break;
-                        default:
-                            key.SetValue(keyName, value);
-                            break;
+                        key.SetValue(keyName, (int)ToRegistryNumber(value), kind);
+                    }
+                    else
+                    {
+                        key.SetValue(keyName, value, kind);
                     }
                 }
             }
@@ -616,45 +602,11 @@ namespace com.sap.nw.nwbc.config
 
         #region Landscape
 
-        /// <summary>Per-system status URL from SingleSystemStatusURL with the SID filled in; null when not configured.</summary>
+        /// <summary>Per-system status URL: the SingleSystemStatusURL value followed by the SID; null when not configured.</summary>
         public static string GetSystemStatusUrl(string systemId)
         {
-            if (!systemId.IsSet())
-            {
-                return null;
-            }
-
-            var template = GetConfigurationValue(LandscapeAccessor.SingleSystemStatus);
-            if (!template.IsSet())
-            {
-                return null;
-            }
-
-            var sid = Uri.EscapeDataString(systemId.Trim());
-            foreach (var placeholder in new[] { "{SID}", "{SYSTEMID}", "{SYSTEM_ID}", "{0}", "<SID>", "%SID%", "$SID$", "$SID" })
-            {
-                var index = template.IndexOf(placeholder, StringComparison.OrdinalIgnoreCase);
-                if (index >= 0)
-                {
-                    var result = template;
-                    while (index >= 0)
-                    {
-                        result = result.Substring(0, index) + sid + result.Substring(index + placeholder.Length);
-                        index = result.IndexOf(placeholder, index + sid.Length, StringComparison.OrdinalIgnoreCase);
-                    }
-
-                    return result;
-                }
-            }
-
-            var trimmed = template.Trim();
-            if (trimmed.EndsWith("=", StringComparison.Ordinal))
-            {
-                return trimmed + sid;
-            }
-
-            var separator = trimmed.Contains("?") ? (trimmed.EndsWith("?") || trimmed.EndsWith("&") ? string.Empty : "&") : "?";
-            return trimmed + separator + "sid=" + sid;
+            var prefix = Landscape.Instance.GetConfigurationValue(LandscapeAccessor.SingleSystemStatus);
+            return prefix.IsSet() && systemId.IsSet() ? prefix + Uri.EscapeDataString(systemId.Trim()) : null;
         }
 
         /// <summary>Merges configuration parameters into the target, Landscape.Instance when null.</summary>
@@ -1203,22 +1155,6 @@ namespace com.sap.nw.nwbc.config
             }
 
             throw new FormatException("Not a registry number: " + value);
-        }
-
-        private static string GetConfigurationValue(string key)
-        {
-            try
-            {
-                return new LandscapeAccessor[] { Landscape.Instance, LandscapeGlobal.Instance, LandscapeLocal.Instance }
-                    .Where(accessor => accessor != null)
-                    .Select(accessor => accessor.GetConfigurationValue(key))
-                    .FirstOrDefault(value => value.IsSet());
-            }
-            catch (Exception e)
-            {
-                Log.LogException(e, "Configuration value could not be read: " + key);
-                return null;
-            }
         }
 
         private static XElement FindChildByUuid(XElement parent, string elementName, string guid)

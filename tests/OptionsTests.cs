@@ -124,7 +124,7 @@ namespace com.sap.nw.nwbc.config.tests
 
         private static bool LoadRemote() => ((Task<bool>)Call("TryLoadRemoteOptions")).GetAwaiter().GetResult();
 
-        private static string RemotePointer => Path.Combine(util.config.ConfigUtil.GetAppDataPath(true), "NwbcRemoteOptions.xml");
+        private static string RemotePointer => Path.Combine(util.config.ConfigUtil.GetAppDataPath(true), NwbcConfiguration.RemoteconfigFileName);
 
         private static string Write(string xml, string name = "NwbcOptions.xml")
         {
