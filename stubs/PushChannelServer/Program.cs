@@ -44,8 +44,18 @@ namespace PushChannelServer
                     PrintFrame(ssl);
                 }
                 WriteFrame(ssl, 0x8, new byte[] { 0x03, 0xE8 }); // close, 1000 normal closure
-                while (PrintFrame(ssl) != 0x8)
+                // The client answers with its own close frame; one that goes away without it ends
+                // the channel too.
+                ssl.ReadTimeout = 5000;
+                try
                 {
+                    while (PrintFrame(ssl) != 0x8)
+                    {
+                    }
+                }
+                catch (IOException)
+                {
+                    Console.WriteLine("client left without closing the channel");
                 }
             }
             return 0;
