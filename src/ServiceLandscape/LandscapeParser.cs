@@ -779,8 +779,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                             service.RouterID = attribute.Value;
                             break;
 
-                        // The shortcut and encoding attributes below all write ShortcutString, so
-                        // whichever of them comes last in the element wins.
+                        // The three shortcut attributes below all write ShortcutString, so whichever
+                        // of them comes last in the element wins.
                         case "shortcut_string":
                             service.ShortcutString = attribute.Value;
                             break;
