@@ -394,7 +394,7 @@ namespace com.sap.nw.nwbc.config
             {
                 try
                 {
-                    var loadedPath = ToLocalFilePath(LandscapeLocal.Instance?.LandscapeFilePath);
+                    var loadedPath = WebUtil.ToLocalPath(LandscapeLocal.Instance?.LandscapeFilePath);
                     if (loadedPath.IsSet())
                     {
                         return loadedPath;
@@ -405,7 +405,7 @@ namespace com.sap.nw.nwbc.config
                     Log.LogException(e, "Local landscape path could not be read");
                 }
 
-                return ToLocalFilePath(GetLandscapeLocalFilePath().Result);
+                return WebUtil.ToLocalPath(GetLandscapeLocalFilePath().Result);
             }
         }
 
@@ -454,7 +454,7 @@ namespace com.sap.nw.nwbc.config
             }
 
             var path = AppendFileNameToFolder(configured, LandscapeGlobalFileName);
-            var localPath = ToLocalFilePath(path);
+            var localPath = WebUtil.ToLocalPath(path);
             var copyNeeded = localPath == null || !IsSameFolder(Path.GetDirectoryName(localPath), GetSapCommonPath());
             return Task.FromResult(new KeyValuePair<bool, string>(copyNeeded, path));
         }
@@ -475,7 +475,7 @@ namespace com.sap.nw.nwbc.config
             exception = null;
             try
             {
-                var localPath = ToLocalFilePath(path);
+                var localPath = WebUtil.ToLocalPath(path);
                 if (!localPath.IsSet())
                 {
                     exception = new ArgumentException("Not a local file path: " + path);
@@ -1065,7 +1065,7 @@ namespace com.sap.nw.nwbc.config
 
         private static string AppendFileNameToFolder(string path, string fileName)
         {
-            if (IsUrl(path) || IsFileUri(path))
+            if (WebUtil.IsUrlDestination(path) || WebUtil.IsUriFileDestination(path))
             {
                 return path;
             }
@@ -1084,33 +1084,6 @@ namespace com.sap.nw.nwbc.config
                 Log.LogException(e, "Path could not be checked: " + path);
                 return path;
             }
-        }
-
-        private static bool IsUrl(string path)
-        {
-            return path.IsSet()
-                && Uri.TryCreate(path.Trim(), UriKind.Absolute, out var uri)
-                && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
-        }
-
-        private static bool IsFileUri(string path)
-        {
-            return path.IsSet() && path.Trim().StartsWith("file:", StringComparison.OrdinalIgnoreCase);
-        }
-
-        private static string ToLocalFilePath(string path)
-        {
-            if (!path.IsSet() || IsUrl(path))
-            {
-                return null;
-            }
-
-            if (IsFileUri(path))
-            {
-                return Uri.TryCreate(path.Trim(), UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : null;
-            }
-
-            return path;
         }
 
         private static bool IsSameFolder(string first, string second)

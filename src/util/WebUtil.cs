@@ -268,7 +268,7 @@ namespace com.sap.nw.nwbc.util
         }
 
         /// <summary>A local path for a plain path or a file: URI; null for other URIs or empty text.</summary>
-        private static string ToLocalPath(string pathOrFileUri)
+        internal static string ToLocalPath(string pathOrFileUri)
         {
             if (string.IsNullOrWhiteSpace(pathOrFileUri) || IsUrlDestination(pathOrFileUri))
             {
