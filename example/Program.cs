@@ -91,8 +91,9 @@ namespace com.sap.nw.nwbc.config.example
         {
             public string Show(string title, string message, MessageIcon icon, bool preventShutDownOnClosing, string optionalDefaultButton, params string[] buttons)
             {
-                Console.WriteLine($"[{icon}] {title}: {message} ({string.Join("/", buttons)}) -> {optionalDefaultButton ?? buttons.FirstOrDefault()}");
-                return optionalDefaultButton ?? buttons.FirstOrDefault();
+                var answer = optionalDefaultButton ?? buttons.FirstOrDefault();
+                Console.WriteLine($"[{icon}] {title}: {message} ({string.Join("/", buttons)}) -> {answer}");
+                return answer;
             }
 
             public string Show(string title, string message, MessageIcon icon, bool preventShutDownOnClosing, string optionalDefaultButton, string choiceId, bool permanentlyPersistChoice, bool canChoiseExpire = false, TimeSpan willExpireIn = default(TimeSpan), params string[] buttons)
