@@ -100,13 +100,18 @@ namespace com.sap.nw.nwbc.config
                 byte[] buffer = new byte[receiveChunkSize];
                 var rcvBuffer = new ArraySegment<byte>(buffer);
 
-                // The loop ends once the state leaves Open, for example after the close below
-                // completes.
+                // The loop ends at a close frame, or once the state leaves Open.
                 while (_ws.State == WebSocketState.Open)
                 {
                     WebSocketReceiveResult result = await _ws.ReceiveAsync(rcvBuffer, CancellationToken.None);
-                    // A reply is sent after every receive, including a receive that reported a
-                    // close frame, before the close type is checked.
+                    // A close frame gets no reply and no message box: the socket closes and the
+                    // loop ends.
+                    if (result.MessageType == WebSocketMessageType.Close)
+                    {
+                        await _ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+                        break;
+                    }
+                    // A reply is sent after every data frame.
                     await Send();
                     // Only the bytes of this one receive are decoded; a message longer than 2048
                     // bytes arrives over several receives and each part is parsed and shown on its
@@ -114,19 +119,12 @@ namespace com.sap.nw.nwbc.config
                     string rcvStr = Encoding.UTF8.GetString(rcvBuffer.Array, rcvBuffer.Offset, result.Count);
 
                     SystemMessage systemMessage = ParseResponse(rcvStr);
-                    // The box is shown for every frame, even when parsing found no JSON, in which
+                    // The box is shown for every data frame, even when parsing found no JSON, in which
                     // case the three lines are empty.
                     NwbcConfiguration.Instance.ShowMessageBoxOkCancel("System Message",
                         systemMessage.Message1 + "\n" +
                         systemMessage.Message2 + "\n" +
                         systemMessage.Message3);
-
-                    // Closing is checked only after the message box, so a close frame also
-                    // produces one empty message box first.
-                    if (result.MessageType == WebSocketMessageType.Close)
-                    {
-                        await _ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
-                    }
                 }
             }
             catch (Exception exception)

@@ -69,11 +69,15 @@ namespace com.sap.nw.nwbc.config.tests
         private static int Count(string id) => L.Services.Count(s => s.GUID == id);
 
         [Fact]
-        public async Task Load_CreatesMissingLocalFile_MergesGlobalIncludesAndMarksReadOnly()
+        public async Task Load_CreatesMissingLocalFileWithoutErrorBox_MergesGlobalIncludesAndMarksReadOnly()
         {
             var missing = Path.Combine(_dir, "new", "SAPUILandscape.xml");
-            Paths(missing, new Uri(_global).AbsoluteUri);
+            // No admin landscape configured: nothing to load and no error box.
+            Paths(missing, "");
             await Reload();
+            System.IO.File.WriteAllText("/tmp/dbg.txt", string.Join("|", TestContentSimulator.Instance.DialogTexts.Keys) + "\n" + string.Join("\n", System.IO.Directory.GetFiles(TestEnv.Root, "*.trc", System.IO.SearchOption.AllDirectories)) + "\n" + LandscapeGlobal.Instance.LandscapeFilePath);
+            System.IO.File.WriteAllText("/tmp/dbg.txt", CfgUtil.GetLandscapeGlobalFilePath().Result + "|" + Cfg.GetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_ADMIN_CONFIG_FILE_PATH) + "|" + LandscapeGlobal.Instance.LandscapeFilePath);
+            Assert.Empty(TestContentSimulator.Instance.DialogTexts);
             Assert.Equal("Local", XDocument.Load(missing).Root.Element("Workspaces").Element("Workspace").Attribute("name").Value);
 
             Paths(_local, new Uri(_global).AbsoluteUri);

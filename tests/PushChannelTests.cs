@@ -80,8 +80,8 @@ namespace com.sap.nw.nwbc.config.tests
                 Assert.Contains("Cookie: MYSAPSSO2=ticket", output.Result);
                 Assert.Contains("client sent: message to push channel", output.Result);
                 // The server ends only after the client closed, which it does after the last box.
-                Assert.Contains("System Message: Server down\nat noon\n", dialog.Texts);
-                Assert.Contains("System Message: Back up\n\n", dialog.Texts);
+                // One box per pushed message and none for the server's close frame.
+                Assert.Equal(new[] { "System Message: Server down\nat noon\n", "System Message: Back up\n\n" }, dialog.Texts);
             }
             finally
             {

@@ -97,7 +97,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     // after the path changes.
                     _landscapeFilePath = result.Value;
                     PerformanceMeasurement.LogToMeasurement(PerformanceMeasurement.MeasurementScenario.LANDSCAPE_GLOBAL_INDEX, "Get landscape global path: " + _landscapeFilePath);
-                    await GetLandscapeContent();
+                    if (Instance.LandscapeFilePath.IsSet())
+                    {
+                        await GetLandscapeContent();
+                    }
                     PerformanceMeasurement.LogToMeasurement(PerformanceMeasurement.MeasurementScenario.LANDSCAPE_GLOBAL_INDEX, "File is loaded: ");
                     // The content was loaded from the path that was found; only after that is the
                     // path switched to the common folder, so Save writes the loaded content there.
