@@ -436,7 +436,7 @@ namespace com.sap.nw.nwbc.config
         /// <summary>Local landscape file or URL from the user path option, else the common default.</summary>
         public static Task<string> GetLandscapeLocalFilePath()
         {
-            var configured = ReadPathOption(CfgEnums.NWBC_PROPERTY_USER_CONFIG_FILE_PATH);
+            var configured = ConvertUtils.ConvertStringToPath(ReadPathOption(CfgEnums.NWBC_PROPERTY_USER_CONFIG_FILE_PATH));
             var path = configured.IsSet()
                 ? AppendFileNameToFolder(configured, LandscapeLocalFileName)
                 : Path.Combine(GetSapCommonPath(), LandscapeLocalFileName);

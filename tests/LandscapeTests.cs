@@ -80,7 +80,8 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Empty(TestContentSimulator.Instance.DialogTexts);
             Assert.Equal("Local", XDocument.Load(missing).Root.Element("Workspaces").Element("Workspace").Attribute("name").Value);
 
-            Paths(_local, new Uri(_global).AbsoluteUri);
+            // Both paths as file: URIs.
+            Paths(new Uri(_local).AbsoluteUri, new Uri(_global).AbsoluteUri);
             Cfg.SetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_SHOW_SEARCH_PROVIDERS_AS_READ_ONLY, true, false);
             await Reload();
             Assert.Null(L.GetServiceById("x1"));
@@ -98,6 +99,18 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal(1, Count("gn1"));
             Assert.Equal(1, Count("inc1"));
             Assert.Single(L.GetWorkspaces(), w => w.Name == "Team");
+
+            // What an include's own include brings is not written into the user's file either.
+            var nested = Path.Combine(_dir, "nested.xml");
+            File.WriteAllText(nested, Data("include.xml").Replace("inc1", "nest1").Replace("\"Team\"", "\"Nested\"").Replace("\"wi\"", "\"wn\"").Replace("ii1", "ni1"));
+            var include = Path.Combine(_dir, "include.xml");
+            File.WriteAllText(include, File.ReadAllText(include).Replace("</Landscape>", $"<Includes><Include url=\"{nested}\"/></Includes></Landscape>"));
+            await Reload();
+            L.Save();
+            Assert.DoesNotContain("Nested", File.ReadAllText(_local));
+            await Reload();
+            Assert.Equal(1, Count("nest1"));
+            Assert.Single(L.GetWorkspaces(), w => w.Name == "Nested");
         }
 
         [Fact]
@@ -202,6 +215,7 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal("/H/ro2.example/S/3299", LandscapeGlobal.Instance.GetRouterByName("Backup").RouterString);
             Assert.Equal("gw1", LandscapeGlobal.Instance.DefaultWorkspaceGuid);
             Assert.Equal("https://status.example/all", L.GetSystemStatusUrl());
+            Assert.Equal(2, L.MessageServers.Count());
             Assert.False(L.AreServicesReadOnly(LandscapeServiceType.SAPGUI));
 
             var nwbc = (IConnectionRecordDescriptor)L.GetServiceById("n1");
@@ -213,6 +227,15 @@ namespace com.sap.nw.nwbc.config.tests
             var proxy = new LandscapeAccessProxyService();
             Assert.True(proxy.IsCreatedByAdmin("gg1"));
             Assert.False(proxy.IsCreatedByAdmin("g1"));
+
+            // After the admin file changes, a reset gives its new servers and parameters.
+            File.WriteAllText(_global, Data("global.xml").Replace("ms.erp.example", "ms2.erp.example").Replace("status.example/all", "status.example/new")
+                .Replace("<Messageserver uuid=\"ms2\" name=\"CRM\" description=\"Crm ms\" host=\"ms.crm.example\" port=\"3601\"/>", ""));
+            await Reload();
+            Assert.Equal("ms2.erp.example", L.GetMessageServerByName("ERP").Host);
+            Assert.Null(L.GetMessageServerByName("CRM"));
+            Assert.Single(L.MessageServers);
+            Assert.Equal("https://status.example/new", L.GetSystemStatusUrl());
         }
 
         [Fact]
@@ -317,14 +340,18 @@ namespace com.sap.nw.nwbc.config.tests
         public async Task Save_KeepsGuiAndFioriFieldsAndOwnHiddenFlag()
         {
             // Only the local file: the admin service behind item i5 is not loaded at save time.
-            File.WriteAllText(_local, File.ReadAllText(_local).Replace("<Item uuid=\"i2\"", "<Item uuid=\"i5\" serviceid=\"gn1\"/><Item uuid=\"i2\""));
+            File.WriteAllText(_local, File.ReadAllText(_local).Replace("<Item uuid=\"i2\"", "<Item uuid=\"i5\" serviceid=\"gn1\"/><Item uuid=\"i2\"")
+                .Replace("</Services>", "<Service type=\"NWBC\" name=\"No Uuid\" url=\"https://nouuid.example\"/></Services>"));
             Paths(_local, Path.Combine(_dir, "missing.xml"));
             await Reload();
             Assert.Null(L.GetServiceById("gn1"));
             ((LandscapeServiceFiori)L.GetServiceById("f1")).User = "FIORIUSER";
             ((LandscapeServiceSapGui)L.GetServiceById("g1")).LinkTo = "g2";
             L.Save();
+            L.Save();
             var saved = XDocument.Load(_local);
+            // The service without uuid got one in the file, so the second save wrote no copy.
+            Assert.NotNull((string)saved.Descendants("Service").Single(s => (string)s.Attribute("name") == "No Uuid").Attribute("uuid"));
             Assert.Null(saved.Descendants("Item").Single(i => (string)i.Attribute("uuid") == "i5").Attribute("hidden"));
             Assert.Equal("g2", (string)saved.Descendants("Service").Single(s => (string)s.Attribute("uuid") == "g1").Attribute("link"));
 

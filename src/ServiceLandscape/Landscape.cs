@@ -24,11 +24,13 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
         public static Landscape Instance => _instance;
 
         /// <summary>
-        /// The local landscape is reset before the global one, and the static references are taken
+        /// The merged view's own caches are cleared first; the local landscape is reset before the
+        /// global one, and the static references are taken
         /// again only after both resets have finished.
         /// </summary>
         public async Task ResetInstance()
         {
+            await base.ResetInstance();
             await LandscapeLocal.Instance.ResetInstance(false);
             await LandscapeGlobal.Instance.ResetInstance();
 

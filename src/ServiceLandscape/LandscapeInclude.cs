@@ -82,7 +82,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 		/// <summary>
 		/// Walks the include tree depth-first and copies every nested service and workspace into
 		/// one top-level accessor. Nothing is deduplicated, so an item reached twice is added
-		/// twice.
+		/// twice. In the local landscape they are marked not to be saved, like direct include content.
 		/// </summary>
 		internal void AddtServicesAndWorkspacesIntoTopLevelParent(LandscapeAccessor parentTopLevel)
 		{
@@ -90,10 +90,12 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 			{
 				if (CfgUtil.IsAny(item.Services))
 				{
+					if (parentTopLevel is LandscapeLocal) item.Services.ForEach(service => service.ToBeSaved = false);
 					parentTopLevel.Services.AddRange(item.Services);
 				}
 				if (CfgUtil.IsAny(item.Workspaces))
 				{
+					if (parentTopLevel is LandscapeLocal) item.Workspaces.ForEach(workspace => workspace.SetAllItemsToNotToBeSaved());
 					parentTopLevel.Workspaces.AddRange(item.Workspaces);
 				}
 				if (CfgUtil.IsAny(item.IncludesInternal))

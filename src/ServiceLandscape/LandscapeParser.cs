@@ -406,6 +406,12 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                         service.Comment = memo;
                     }
 
+                    // A service without uuid keeps the GUID it was given, so a save updates this element.
+                    if (service != null && serviceAsXElement.Attribute("uuid") == null)
+                    {
+                        serviceAsXElement.SetAttributeValue("uuid", service.GUID);
+                    }
+
                     // An unknown type yields null. The caller drops null entries, so unknown
                     // service kinds are skipped without any message.
                     if (service == null)
