@@ -18,6 +18,7 @@ namespace com.sap.nw.nwbc.config.tests
         private const string SharedKey = @"Software\SAP\SAP Shared";
         private static readonly string Path0 = Environment.GetEnvironmentVariable("PATH");
         private readonly string _gui = TestEnv.NewDir("gui");
+        private static string Common => CfgUtil.GetSapCommonPath();
 
         public BackupMigrationTests()
         {
@@ -43,6 +44,8 @@ namespace com.sap.nw.nwbc.config.tests
             CfgUtil.DeleteRegistryPathOfMigrationState();
             Environment.SetEnvironmentVariable("PATH", Path0);
             NwbcConfiguration.Instance.SetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_USER_CONFIG_FILE_PATH, null, false);
+            File.Delete(Path.Combine(Common, "saplogon.ini"));
+            File.Delete(Path.Combine(Common, "SAPUILandscape.xml"));
         }
 
         [Fact]
@@ -68,12 +71,15 @@ namespace com.sap.nw.nwbc.config.tests
         }
 
         [Fact]
-        public async Task MigrationCheckRunsOnceAndNotWithState2()
+        public async Task StartMigratesUsersLogonDataOnceAndNotWithState2()
         {
-            File.WriteAllText(Path.Combine(_gui, "saplogon.ini"), "[Description]\nItem1=ERP\n[Server]\nItem1=host1\n");
-            var migrated = Path.Combine(_gui, "SAPUILandscape.xml");
-            await LoadLocal(TestEnv.NewDir("user"));
-            Assert.True(File.Exists(migrated));
+            // A default setup: the user's saplogon.ini in SAP/Common, no user landscape path set.
+            Directory.CreateDirectory(Common);
+            File.WriteAllText(Path.Combine(Common, "saplogon.ini"), "[Description]\nItem1=ERP\nItem2=CRM\n[Server]\nItem1=host1\nItem2=host2\n");
+            var migrated = Path.Combine(Common, "SAPUILandscape.xml");
+            File.Delete(migrated);
+            await LoadLocal("");
+            Assert.Equal(new[] { "ERP", "CRM" }, LandscapeLocal.Instance.Services.Select(s => s.Name));
 
             File.Delete(migrated);
             Assert.False(SAPGUILandscapeTools.ExecuteLandscapeMigrationCheck());
@@ -91,7 +97,8 @@ namespace com.sap.nw.nwbc.config.tests
         [Fact]
         public void ValidationPassesOnMigratedLandscapeAndFailsWithoutTheTool()
         {
-            File.WriteAllText(Path.Combine(_gui, "SAPUILandscape.xml"), "<Landscape><Services><Service uuid='a' name='ERP'/></Services></Landscape>");
+            Directory.CreateDirectory(Common);
+            File.WriteAllText(Path.Combine(Common, "SAPUILandscape.xml"), "<Landscape><Services><Service uuid='a' name='ERP'/></Services></Landscape>");
             Assert.True(SAPGUILandscapeTools.ExecuteLandscapeValidation(out var message, true));
             Assert.Equal("", message);
 

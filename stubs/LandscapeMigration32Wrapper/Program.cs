@@ -1,7 +1,8 @@
 // Stand-in for LandscapeMigration32Wrapper.exe, the 32-bit helper of the separately installed GUI
-// program that migrates the GUI program's old logon data into a landscape file.
-// Argument: the GUI program folder. When the folder holds the old saplogon.ini and no
-// SAPUILandscape.xml yet, it writes SAPUILandscape.xml with one service per system of the ini.
+// program that migrates the user's old logon data into a landscape file.
+// Argument: the GUI program folder (accepted, not used). When the user's SAP/Common folder under the
+// application data folder holds the old saplogon.ini and no SAPUILandscape.xml yet, it writes
+// SAPUILandscape.xml there with one service per system of the ini.
 // Exit code: the number of systems migrated (> 0 = migrated), 0 = nothing migrated.
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ internal static class Program
 {
     private static int Main(string[] args)
     {
-        var folder = args.Length > 0 ? args[0].Trim('"') : "";
+        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP", "Common");
         var ini = Path.Combine(folder, "saplogon.ini");
         var landscape = Path.Combine(folder, "SAPUILandscape.xml");
         Console.WriteLine("Landscape migration in " + folder);

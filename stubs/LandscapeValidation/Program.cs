@@ -1,6 +1,7 @@
 // Stand-in for LandscapeValidation.exe of the separately installed GUI program, which checks
-// that the GUI program's landscape was migrated. It checks SAPUILandscape.xml in its own folder:
-// the file must load and each Service must have a name and a unique uuid.
+// that the user's landscape was migrated. It checks SAPUILandscape.xml in the user's SAP/Common
+// folder under the application data folder: the file must load and each Service must have a name
+// and a unique uuid.
 // Arguments "hidereport hideprogress" suppress the report. Exit code 0 = migrated and valid,
 // -1 = not migrated or invalid.
 using System;
@@ -13,7 +14,7 @@ internal static class Program
     private static int Main(string[] args)
     {
         var report = !args.Contains("hidereport", StringComparer.OrdinalIgnoreCase);
-        var landscape = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SAPUILandscape.xml");
+        var landscape = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SAP", "Common", "SAPUILandscape.xml");
         string error = null;
         try
         {
