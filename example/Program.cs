@@ -53,6 +53,7 @@ namespace com.sap.nw.nwbc.config.example
 
             var property = cfg.GetSingleProperty(CfgEnums.NWBC_PROPERTY_SHELL_GLOBAL_CANVAS_FONT_SIZE);
             Console.WriteLine($"Settings page: {property.DisplayName} = {property.Value} [{string.Join(" | ", property.SelectableValues)}]");
+            Console.WriteLine($"Settings page: {property.DisplayDescription}");
 
             var landscape = Landscape.Instance;
             // GetServices returns the services of exactly the type asked for.

@@ -356,6 +356,20 @@ namespace com.sap.nw.nwbc.config.tests
             Directory.Delete(CfgUtil.UserConfigFilePath);
         }
 
+        // Job 4: every single option and Chromium setting a settings screen shows has a label and a description.
+        [Fact]
+        public void VisibleOptionsHaveLabelsAndDescriptions()
+        {
+            Cfg.TemporarelyPropertyAttributes?.Clear();
+            Cfg.TemporarelyPropertyAttributesGlobal?.Clear();
+            var visible = Cfg.SingleOptionsByUser.GetPropertyValues()
+                .Concat(((CfgChromiumSettings)Field("_chromiumSettingsByUser").GetValue(null)).GetPropertyValues())
+                .Where(p => p.IsVisible).ToList();
+            Assert.Equal(107, visible.Count);
+            Assert.All(visible, p => Assert.False(string.IsNullOrEmpty(p.DisplayName) || string.IsNullOrEmpty(p.DisplayDescription)
+                || (p.DisplayName + p.DisplayDescription).Contains("No Text ID for"), p.PropertyId.ToString()));
+        }
+
         // Job 5: Save writes file and .bak; numbers (any culture), lists and enums read back; registry options; failures.
         [Fact]
         public void SavedOptionsReadBackInAnyCulture()

@@ -1,11 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 
 namespace com.sap.nw.nwbc.translation.api
 {
     /// <summary>
-    /// Identifier of a translatable text; the field name is the resource key in Texts.resx.
+    /// Identifier of a translatable text; the field name, or for texts without a field the name, is the resource key in Texts.resx.
     /// </summary>
     public sealed class NwbcTextID
     {
@@ -70,6 +72,16 @@ namespace com.sap.nw.nwbc.translation.api
                 if (field.FieldType == typeof(NwbcTextID) && field.GetValue(null) is NwbcTextID id)
                 {
                     ByName[field.Name] = id;
+                }
+            }
+
+            // And one for every other text of Texts.resx, such as the option labels looked up by name.
+            foreach (DictionaryEntry entry in Translation.Resources.Value.GetResourceSet(CultureInfo.InvariantCulture, true, true))
+            {
+                var name = (string)entry.Key;
+                if (!ByName.ContainsKey(name))
+                {
+                    ByName[name] = new NwbcTextID(name);
                 }
             }
         }

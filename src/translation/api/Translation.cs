@@ -13,7 +13,7 @@ namespace com.sap.nw.nwbc.translation.api
     {
         private const string ResourceBaseName = "com.sap.nw.nwbc.config.translation.api.Texts";
 
-        private static readonly Lazy<ResourceManager> Resources =
+        internal static readonly Lazy<ResourceManager> Resources =
             new Lazy<ResourceManager>(CreateResourceManager, true);
 
         /// <summary>
