@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.WebSockets;
 using System.Text;
@@ -34,11 +35,12 @@ namespace com.sap.nw.nwbc.config
         /// <param name="connection">Connection</param>
         public static async void ConnectToApc(CookieContainer cookieContainer, Connection connection)
         {
+            // Each call replaces the shared static socket; a channel still open from an earlier
+            // call is disposed first, which ends that call's receive loop.
+            _ws?.Dispose();
+            var ws = _ws = new ClientWebSocket();
             try
             {
-                // Each call replaces the shared static socket, so a second connect while one is
-                // open leaves the first socket unreferenced and undisposed here.
-                _ws = new ClientWebSocket();
                 Uri uri = new Uri(connection.GetSysParamValue(SystemInfoParamT.UrlOfServer));
 
                 // Only host and port are taken from the server URL; the scheme is always forced to
@@ -61,9 +63,9 @@ namespace com.sap.nw.nwbc.config
             }
             finally
             {
-                // Runs on success and failure alike; the static field still points at the disposed
-                // socket afterwards.
-                if (_ws != null) { _ws.Dispose();}
+                // Runs on success and failure alike and disposes this call's own socket; the static
+                // field still points at a disposed socket afterwards unless a later call replaced it.
+                ws.Dispose();
                 Log<PushChannelAmbit>.Verbose("Web Socket disposed");
             }
         }
@@ -99,6 +101,7 @@ namespace com.sap.nw.nwbc.config
             {
                 byte[] buffer = new byte[receiveChunkSize];
                 var rcvBuffer = new ArraySegment<byte>(buffer);
+                var message = new MemoryStream();
 
                 // The loop ends at a close frame, or once the state leaves Open.
                 while (_ws.State == WebSocketState.Open)
@@ -111,15 +114,20 @@ namespace com.sap.nw.nwbc.config
                         await _ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
                         break;
                     }
-                    // A reply is sent after every data frame.
+                    // A message longer than 2048 bytes arrives over several receives; its parts are
+                    // collected and decoded together once the last one is in.
+                    message.Write(rcvBuffer.Array, rcvBuffer.Offset, result.Count);
+                    if (!result.EndOfMessage)
+                    {
+                        continue;
+                    }
+                    // A reply is sent after every message.
                     await Send();
-                    // Only the bytes of this one receive are decoded; a message longer than 2048
-                    // bytes arrives over several receives and each part is parsed and shown on its
-                    // own.
-                    string rcvStr = Encoding.UTF8.GetString(rcvBuffer.Array, rcvBuffer.Offset, result.Count);
+                    string rcvStr = Encoding.UTF8.GetString(message.ToArray());
+                    message.SetLength(0);
 
                     SystemMessage systemMessage = ParseResponse(rcvStr);
-                    // The box is shown for every data frame, even when parsing found no JSON, in which
+                    // The box is shown for every message, even when parsing found no JSON, in which
                     // case the three lines are empty.
                     NwbcConfiguration.Instance.ShowMessageBoxOkCancel("System Message",
                         systemMessage.Message1 + "\n" +

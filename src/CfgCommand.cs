@@ -49,15 +49,18 @@ namespace com.sap.nw.nwbc.config
 		/// </summary>
 		public string ID { get; set; }
 
-		/// <summary>
-		/// The ModifierKeys for the command
-		/// </summary>
-		public ModifierKeys ModifierKeys { get; set; }
+		private ModifierKeys _modifierKeys;
+		private Key _key;
 
 		/// <summary>
-		/// The Key for the command
+		/// The ModifierKeys for the command; a new value drops the cached display string
 		/// </summary>
-		public Key Key { get; set; }
+		public ModifierKeys ModifierKeys { get => _modifierKeys; set { _modifierKeys = value; KeyGestureDisplayString = null; } }
+
+		/// <summary>
+		/// The Key for the command; a new value drops the cached display string
+		/// </summary>
+		public Key Key { get => _key; set { _key = value; KeyGestureDisplayString = null; } }
 
 		/// <summary>
 		/// The default key gesture for the command.  This is used when 
@@ -75,7 +78,8 @@ namespace com.sap.nw.nwbc.config
 			get
 			{
 				// The display string is built lazily when the object was made by a constructor
-				// that does not set it; it is then cached for later reads.
+				// that does not set it, or after Key or ModifierKeys changed; it is then cached
+				// for later reads.
 				if (KeyGestureDisplayString == null)
 				{
 					KeyGestureDisplayString = KeyboardMapping.GetTranslatedKeyGesture(Key, ModifierKeys);

@@ -66,7 +66,7 @@ namespace com.sap.nw.nwbc.config
                         if (directory != null)
                         {
                             string path = Path.Combine(directory, dll);
-                            object o;
+                            ConfigurationObject o;
                             // Fails if the file is missing or cannot be loaded; the catch below
                             // logs it and the method returns null.
                             Assembly assembly = Assembly.LoadFile(path);
@@ -76,16 +76,16 @@ namespace com.sap.nw.nwbc.config
                             object[] args = new object[1];
                             args[0] = "NwbcPluginConfiguration";
                             // createNew is true, so a fresh instance replaces any cached one on
-                            // each load. The instance is not added to pluginList, so the returned
-                            // list is empty on success.
+                            // each load. The returned list holds a node for it.
                             o = (ConfigurationObject)GetInstance(cmdPageTypeType, args, true);
+                            pluginList.Add(new ConfigurationNode(o));
                         }
                     }
                 }
                 catch (Exception e)
                 {
                     Log.LogException(e, "Failed to instantiate configuration plugin");
-                    // Callers get null on failure and an empty list otherwise.
+                    // Callers get null on failure and the list of pages otherwise.
                     return null;
                 }
             }

@@ -105,7 +105,7 @@ namespace com.sap.nw.nwbc.config
                 return true;
             }
 
-            if (obj.GetType() != typeof(ConfigurationObject))
+            if (obj.GetType() != GetType())
             {
                 return false;
             }
@@ -443,7 +443,7 @@ namespace com.sap.nw.nwbc.config
 
         internal bool IsRegistryProperty(CfgProperty property)
         {
-            return !GetBooleanValueByCustomAttribute(property.MemberName, CfgUtil.CustomAttributeID.IsRegistryPropperty);
+            return GetBooleanValueByCustomAttribute(property.MemberName, CfgUtil.CustomAttributeID.IsRegistryPropperty);
         }
 
         /// <summary>

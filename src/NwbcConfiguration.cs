@@ -286,7 +286,10 @@ namespace com.sap.nw.nwbc.config
                             }
                             else if (contentStream != null)
                             {
-                                logonTicketXml = XDocument.Load(contentStream);
+                                using (contentStream)
+                                {
+                                    logonTicketXml = XDocument.Load(contentStream);
+                                }
                             }
                         }
 

@@ -332,6 +332,8 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal(Enum.GetNames(typeof(NwbcCanvasFontSize)), font.SelectableValues);
             Assert.Equal("Smallest", font.GetSelectableValueId("Smallest"));
             Assert.True(font.IsPersistent && !font.IsReadOnly && !font.IsMandatory);
+            var userPath = Cfg.GetSingleProperty(CfgEnums.NWBC_PROPERTY_USER_CONFIG_FILE_PATH);
+            Assert.True(Cfg.SingleOptionsByUser.IsRegistryProperty(userPath) && !Cfg.SingleOptionsByUser.IsRegistryProperty(font));
 
             var theme = Cfg.GetSingleProperty(CfgEnums.NWBC_PROPERTY_SHELL_GLOBAL_THEME);
             Assert.True(theme.IsReadOnly && !theme.IsVisible && theme.IsMandatory && !theme.HasPredefinedValues);

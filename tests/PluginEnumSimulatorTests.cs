@@ -37,7 +37,7 @@ namespace com.sap.nw.nwbc.config.tests
             var first = CfgPluginHelper.LoadPlugins();
             var page = CfgPluginHelper.GetInstance(type, null, false);
 
-            Assert.Empty(first); // the page is not put into the list (the code has it so)
+            Assert.Same(page, Assert.Single(first).Page);
             Assert.IsAssignableFrom<ConfigurationObject>(page);
             Assert.NotNull(CfgPluginHelper.LoadPlugins());
             Assert.NotSame(page, CfgPluginHelper.GetInstance(type, null, false)); // each load makes a new one

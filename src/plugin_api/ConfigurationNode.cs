@@ -1,3 +1,5 @@
+using com.sap.nw.nwbc.config;
+
 namespace com.sap.nw.nwbc.plugin_api
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace com.sap.nw.nwbc.plugin_api
     /// </summary>
     public class ConfigurationNode
     {
+        public ConfigurationNode(ConfigurationObject page)
+        {
+            Page = page;
+        }
+
+        /// <summary>The configuration object of the page.</summary>
+        public ConfigurationObject Page { get; }
     }
 }
