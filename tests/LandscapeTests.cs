@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using com.sap.nw.nwbc.config.ServiceLandscape;
 using com.sap.nw.nwbc.model.api.runtime.simulator;
+using com.sap.nw.nwbc.util.cache;
 using com.sap.nw.nwbc.util.config;
 using Microsoft.Win32;
 using Xunit;
@@ -75,8 +76,6 @@ namespace com.sap.nw.nwbc.config.tests
             // No admin landscape configured: nothing to load and no error box.
             Paths(missing, "");
             await Reload();
-            System.IO.File.WriteAllText("/tmp/dbg.txt", string.Join("|", TestContentSimulator.Instance.DialogTexts.Keys) + "\n" + string.Join("\n", System.IO.Directory.GetFiles(TestEnv.Root, "*.trc", System.IO.SearchOption.AllDirectories)) + "\n" + LandscapeGlobal.Instance.LandscapeFilePath);
-            System.IO.File.WriteAllText("/tmp/dbg.txt", CfgUtil.GetLandscapeGlobalFilePath().Result + "|" + Cfg.GetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_ADMIN_CONFIG_FILE_PATH) + "|" + LandscapeGlobal.Instance.LandscapeFilePath);
             Assert.Empty(TestContentSimulator.Instance.DialogTexts);
             Assert.Equal("Local", XDocument.Load(missing).Root.Element("Workspaces").Element("Workspace").Attribute("name").Value);
 
@@ -168,6 +167,13 @@ namespace com.sap.nw.nwbc.config.tests
                 Assert.Equal(1, requests);
                 Assert.NotNull(L.GetServiceById("gg1"));
 
+                // A fresh entry whose cached file is gone sends the next load to the server.
+                var cache = CacheManagerFactory.GetCacheManager(CacheManagerType.CfgCacheManager);
+                File.Delete(Path.Combine(cache.CacheFolder, cache.GetCacheEntry(url).FileName));
+                await Reload();
+                Assert.Equal(2, requests);
+                Assert.NotNull(L.GetServiceById("gg1"));
+
                 listener.Stop();
                 using (var key = Registry.CurrentUser.CreateSubKey(@"Software\SAP\NWBC\Config"))
                 {
@@ -224,18 +230,23 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal(LandscapeServiceType.SAPGUI, ((IConnectionRecordDescriptor)L.GetServiceById("g1")).LandscapeServiceType);
             Assert.Equal("100", ((IConnectionRecordDescriptor)L.GetServiceById("s1")).Client);
             Assert.Equal("https://flp.example/ui", ((IConnectionRecordDescriptor)L.GetServiceById("f1")).Url);
+            Assert.Equal(LandscapeServiceType.SAPGUI_SHORTCUT, ((LandscapeServiceSapGui)L.GetServiceById("s1")).LandscapeServiceType);
+            Assert.True(new LandscapeServiceNwbc { GUID = "n1" } == L.GetServiceById("n1"));
             var proxy = new LandscapeAccessProxyService();
             Assert.True(proxy.IsCreatedByAdmin("gg1"));
             Assert.False(proxy.IsCreatedByAdmin("g1"));
 
-            // After the admin file changes, a reset gives its new servers and parameters.
+            // After the admin file changes, a reset gives its new servers, parameters (the later of
+            // a repeated one) and default workspace.
             File.WriteAllText(_global, Data("global.xml").Replace("ms.erp.example", "ms2.erp.example").Replace("status.example/all", "status.example/new")
+                .Replace("<Configuration>", "<Configuration><Parameter key=\"SystemStatusURL\" value=\"https://status.example/old\"/>").Replace("default=\"gw1\"", "default=\"gw2\"")
                 .Replace("<Messageserver uuid=\"ms2\" name=\"CRM\" description=\"Crm ms\" host=\"ms.crm.example\" port=\"3601\"/>", ""));
             await Reload();
             Assert.Equal("ms2.erp.example", L.GetMessageServerByName("ERP").Host);
             Assert.Null(L.GetMessageServerByName("CRM"));
             Assert.Single(L.MessageServers);
             Assert.Equal("https://status.example/new", L.GetSystemStatusUrl());
+            Assert.Equal("gw2", LandscapeGlobal.Instance.DefaultWorkspaceGuid);
         }
 
         [Fact]
@@ -251,6 +262,7 @@ namespace com.sap.nw.nwbc.config.tests
             var copy = ws.CopyItem(L.GetWorkspaceItemById("i2"), ws);
             Assert.False(L.GetServiceById("g1").IsReadOnly);
             Assert.False(copy.CorrespondingService().IsReadOnly);
+            Assert.False(new LandscapeServiceSapGui { Final = true }.Clone().IsReadOnly);
             local.MoveItem(L.GetWorkspaceItemById("i1"), ws);
             folder.MoveNode(L.GetWorkspaceNodeById("nd2"), ws);
             L.DeleteWorkspaceItem(L.GetWorkspaceItemById("i3"), folder);
@@ -303,6 +315,31 @@ namespace com.sap.nw.nwbc.config.tests
             Assert.Equal("Erp Changed", L.GetServiceById("n1").Name);
             Assert.Equal(2, L.WebDispatchers.Count());
             Assert.Equal(1, Count("inc1"));
+        }
+
+        [Fact]
+        public async Task LogonTreeAndIniFiles_OneFavouritePerLink_ShortcutValuesWhole()
+        {
+            await Reload();
+            LandscapeParser.ParseLogonTree(System.Xml.XmlReader.Create(new StringReader("<Tree><Nodes><Item uuid=\"ta\" type=\"connection\" name=\"Erp Gui\"/>"
+                + "<Node uuid=\"tn\" name=\"Tree folder\"><Item uuid=\"tb\" type=\"link\" name=\"Tree link\" linkto=\"ta\"/></Node></Nodes></Tree>")));
+            Assert.Equal("g1", L.GetWorkspaceItemById("ta").ServiceId);
+            Assert.Single(LandscapeLocal.Instance.Services, s => s is LandscapeServiceFavorite && s.Name == "Tree link");
+
+            var ini = Path.Combine(CfgUtil.GetSapCommonPath(), "sapshortcut.ini");
+            Directory.CreateDirectory(Path.GetDirectoryName(ini));
+            File.WriteAllText(ini, "[Command]\nItem1=-sid=ERP -tit=Sales-Order -desc=\"My order\" -maxgui\n");
+            try
+            {
+                Assert.Equal(new[] { "ERP", "Sales-Order", "My order", null },
+                    new[] { "sid", "tit", "desc", "maxgui" }.Select(p => LandscapeParser.GetShortCutValueFromIniFile("Item1", "Command", p)));
+                // No sapmsg.ini, so no description section.
+                Assert.Null(LandscapeParser.GetMessageServerDescriptionByServerName("ERP"));
+            }
+            finally
+            {
+                File.Delete(ini);
+            }
         }
 
         [Fact]

@@ -1539,7 +1539,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
    cacheManager.SaveAll();
   }
 
-  return stale;
+  // Without a readable cached copy the server must be asked even when the entry is fresh.
+  return stale || cachedContent == null;
  } catch (Exception e) {
   Log.Warn("Not possible to determine whether contact to server needed", e); 
  }

@@ -153,6 +153,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 Instance.IncludesInternal.Clear();
             }
             _landscapeFilePath = null;
+            _defaultUuid = null;
             ResetLandscapeAsXDocument();
             await Initialize();
         }
@@ -227,8 +228,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
         public override void AddService(LandscapeService service)
         {
-            // Prevents duplicates by reference or Equals; services with the same GUID but
-            // different objects can still be added twice.
+            // Prevents duplicates by Equals, so a second object of the same type with the same
+            // GUID is not added.
             if (!Instance.Services.Contains(service))
             {
                 Instance.Services.Add(service);

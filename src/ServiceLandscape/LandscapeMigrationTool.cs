@@ -46,7 +46,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 					CreateNoWindow = true,
 					RedirectStandardOutput = true
 				};
-				Process process = new Process
+				using Process process = new Process
 				{
 					StartInfo = processStartInfo
 				};

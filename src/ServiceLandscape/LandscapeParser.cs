@@ -1163,12 +1163,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                             break;
                     }
                     // The check runs after every attribute, so a pair is added as soon as both key
-                    // and value are non-empty. Add throws on a repeated key; that exception leaves
-                    // ParseConfigurationParameters and is caught in ParseLandscape, which then
-                    // skips every section that follows.
+                    // and value are non-empty. A repeated key takes the later value.
                     if (key.IsSet() && val.IsSet())
                     {
-                        parameters.Add(key, val);
+                        parameters[key] = val;
                         key = null;
                         val = null;
                     }
@@ -1261,7 +1259,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
         { 
             LandscapeInclude include = null;
 
-            var attributes = includeAsXElement.Attributes();
+            // The url is read first, because the include object only exists once it has been read.
+            var attributes = includeAsXElement.Attributes().OrderBy(attribute => attribute.Name.LocalName != "url");
 
             foreach (var attribute in attributes)
             {
@@ -1270,9 +1269,6 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     switch (attribute.Name.LocalName)
                     {
                         case "url":
-                            // The include object only exists once "url" has been read. A name,
-                            // description or index attribute that comes before url in the element
-                            // is dropped, because include is still null at that point.
                             include = await LandscapeInclude.Create(attribute.Value);
                             break;
                         case "name":
@@ -1428,13 +1424,12 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
         internal static string GetMessageServerDescriptionByServerName(string name)
         {
-            // This throws when the ini file has no "Message Server Description" section, because
-            // the lookup then returns null.
+            // Without a "Message Server Description" section in the ini file there is no description.
             var items = GetMessageServersDescrFromIniFileAsValuePairs()
-                    .Where(msServerDescription => msServerDescription.Key.IsSet() && msServerDescription.Key.Equals(name))
+                    ?.Where(msServerDescription => msServerDescription.Key.IsSet() && msServerDescription.Key.Equals(name))
                     .Select(msServerDescription => msServerDescription.Value);
 
-            return items.FirstOrDefault();
+            return items?.FirstOrDefault();
         }
 
         internal static Dictionary<string, string> GetRoutersFromIniFileAsValuePairs()
@@ -1640,19 +1635,18 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 if (itemList.ContainsKey(itemName))
                 {
                     var shortcutString = itemList[itemName];
-                    // Shortcut strings have the form "-key=value -key=value". Splitting on '-'
-                    // also cuts values that contain a dash. A piece with no '=' makes param[1]
-                    // throw.
-                    var properties = shortcutString.Split('-');
+                    // Shortcut strings have the form "-key=value -key=value". They are split where a
+                    // dash starts a word, so a dash inside a value stays; a bare flag has no value.
+                    var properties = (" " + shortcutString).Split(new[] { " -" }, StringSplitOptions.None);
                     foreach (string val in properties)
                     {
-                        var param = val.Split('=');                    
-                        if (param[0].IsSet() && param[0].Equals(paramName))
+                        var param = val.Split(new[] { '=' }, 2);
+                        if (param.Length == 2 && param[0].IsSet() && param[0].Equals(paramName))
                         {
-                            // Quotes are stripped; for example, the piece `user="abc" ` gives abc.
+                            // Quotes and surrounding spaces are stripped; for example, the piece `user="abc" ` gives abc.
                             string valWithoutFirstSpace = param[1].Contains("\" ") ? param[1].Replace("\" ", "") : param[1];
                             valWithoutFirstSpace = valWithoutFirstSpace.Contains("\"") ? valWithoutFirstSpace.Replace("\"", "") : valWithoutFirstSpace;
-                            return valWithoutFirstSpace;
+                            return valWithoutFirstSpace.Trim();
                         }
                     }
                 }
@@ -1845,7 +1839,8 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
             {
                 SetCorrespondingServiceByName(currentWorkspaceItem);
             }
-            else if (currentWorkspaceItem.SapLogonTreeType.Equals(SapLogonTreeTypeID.LINK) )
+            // An item that already got its favourite keeps it when it is met a second time.
+            else if (currentWorkspaceItem.SapLogonTreeType.Equals(SapLogonTreeTypeID.LINK) && !(LandscapeLocal.Instance.GetServiceById(currentWorkspaceItem.ServiceId) is LandscapeServiceFavorite))
             {
                 WorkspaceNode parentNode;
                 WorkspaceItem item = LandscapeLocal.Instance.GetOrCreateDefaultWorkspace().GetItemById(currentWorkspaceItem.SapLogonTreeLink,  out parentNode);

@@ -103,6 +103,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
             // MemberwiseClone is shallow, so reference-typed members are shared with the original.
             LandscapeService clone = (LandscapeService)this.MemberwiseClone();
             clone.GUID = Guid.NewGuid().ToString();
+            clone.Final = false;
             clone.IsReadOnly = false;
             return clone;
         }

@@ -63,11 +63,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
         #endregion IConnectionRecordDescriptor implementation
 
-        /// <summary>
-        /// This is hidden with new and not overridden, so the result depends on the static type.
-        /// Through a base reference it reads SAPGUI.
-        /// </summary>
-        public new LandscapeServiceType LandscapeServiceType
+        public override LandscapeServiceType LandscapeServiceType
         {
             get
             {
@@ -283,7 +279,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
         public string RouterID { get; set; }
 
-        public LandscapeServiceType LandscapeServiceType
+        public virtual LandscapeServiceType LandscapeServiceType
         {
             get
             {

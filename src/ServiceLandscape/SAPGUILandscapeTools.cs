@@ -96,7 +96,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     RedirectStandardOutput = true
                 };
 
-                var process = new Process { StartInfo = startInfo };
+                using var process = new Process { StartInfo = startInfo };
                 // e.Data is null once the output stream ends, so the last line logged may be null.
                 process.OutputDataReceived += (sender, e) => Log.Verbose(e.Data);
                 process.Start();
@@ -153,7 +153,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     startInfo.Arguments = "hidereport hideprogress";
                 }
 
-                var process = new Process { StartInfo = startInfo };
+                using var process = new Process { StartInfo = startInfo };
                 process.OutputDataReceived += (sender, eventArgs) => Log.Verbose(eventArgs.Data);
                 process.Start();
                 process.BeginOutputReadLine();
