@@ -76,12 +76,12 @@ namespace com.sap.nw.nwbc.config
         {
             // The payload is fixed text, encoded as UTF-8; the whole message is sent as one text
             // frame because endOfMessage is true.
-            var readBuffer = new ArraySegment<byte>(encoder.GetBytes("message to push channel"));
+            var sendBuffer = new ArraySegment<byte>(encoder.GetBytes("message to push channel"));
 
             try
             {
-                Log<PushChannelAmbit>.Verbose("Start sending, buffer :" + readBuffer.Count);
-                await _ws.SendAsync(readBuffer, WebSocketMessageType.Text, true, CancellationToken.None);
+                Log<PushChannelAmbit>.Verbose("Start sending, buffer :" + sendBuffer.Count);
+                await _ws.SendAsync(sendBuffer, WebSocketMessageType.Text, true, CancellationToken.None);
                 Log<PushChannelAmbit>.Verbose("Stop sending ");
             }
             catch (Exception exception)
