@@ -19,20 +19,20 @@ namespace com.sap.nw.nwbc.config
         [IsReadOnly]
         [IsNonPersistent]
         [IsNonVisible]
-        [PropertyID(X.NWBC_PROPERTY_GUID)]
+        [PropertyID(BasePropertyID.NWBC_PROPERTY_GUID)]
         public string GUID { get; set; }
 
         [IsReadOnly]
         [IsNonPersistent]
         [IsNonVisible]
-        [PropertyID(X.NWBC_PROPERTY_FINAL)]
+        [PropertyID(BasePropertyID.NWBC_PROPERTY_FINAL)]
         public bool Final { get; set; }
 
         private bool _toBeSaved;
         [IsReadOnly]
         [IsNonPersistent]
         [IsNonVisible]
-        [PropertyID(X.NWBC_PROPERTY_TOBESAVED)]
+        [PropertyID(BasePropertyID.NWBC_PROPERTY_TOBESAVED)]
         public bool ToBeSaved
         {
             get { return _toBeSaved; }
@@ -43,13 +43,13 @@ namespace com.sap.nw.nwbc.config
         [IsReadOnly]
         [IsNonPersistent]
         [IsNonVisible]
-        [PropertyID(X.NWBC_PROPERTY_INVISIBLE)]
+        [PropertyID(BasePropertyID.NWBC_PROPERTY_INVISIBLE)]
         public bool IsInvisible { get; set; }
 
         [IsReadOnly]
         [IsNonPersistent]
         [IsNonVisible]
-        [PropertyID(X.NWBC_PROPERTY_LANDSCAPE_SERVICE)]
+        [PropertyID(BasePropertyID.NWBC_PROPERTY_LANDSCAPE_SERVICE)]
         public ILandscapeItem LandscapeService { get; set; }
 
         /// <summary>
@@ -906,7 +906,7 @@ namespace com.sap.nw.nwbc.config
         /// <summary>
         /// Negative IDs are kept out of the range used for ordinary configured properties.
         /// </summary>
-        enum X
+        enum BasePropertyID
         {
             NWBC_PROPERTY_INVISIBLE = -4,
             NWBC_PROPERTY_TOBESAVED = -3,
