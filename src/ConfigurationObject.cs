@@ -295,8 +295,7 @@ namespace com.sap.nw.nwbc.config
         {
             var objectType = this.GetType();
             var properties = objectType.GetProperties();
-            var foo = properties.Select(property => property.Name).ToList();
-            return foo;
+            return properties.Select(property => property.Name).ToList();
         }
 
         /// <summary>
@@ -557,9 +556,7 @@ namespace com.sap.nw.nwbc.config
             if (attributes != null && attributes.Length > 0)
             {
                 var attribute = (PropertyID)attributes[0];
-                // The double cast carries the attribute value, whatever its declared type, over to
-                // CfgEnums.
-                property.PropertyId = (CfgEnums)(object)attribute.Value;
+                property.PropertyId = (CfgEnums)attribute.Value;
             }
         }
 
