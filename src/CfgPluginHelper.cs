@@ -66,19 +66,19 @@ namespace com.sap.nw.nwbc.config
                         if (directory != null)
                         {
                             string path = Path.Combine(directory, dll);
-                            ConfigurationObject o;
+                            ConfigurationObject page;
                             // Fails if the file is missing or cannot be loaded; the catch below
                             // logs it and the method returns null.
                             Assembly assembly = Assembly.LoadFile(path);
                             // Null if the type is absent; Activator.CreateInstance then throws and
                             // the method returns null.
-                            Type cmdPageTypeType = assembly.GetType(_pageClassname);
+                            Type pageType = assembly.GetType(_pageClassname);
                             object[] args = new object[1];
                             args[0] = "NwbcPluginConfiguration";
                             // createNew is true, so a fresh instance replaces any cached one on
                             // each load. The returned list holds a node for it.
-                            o = (ConfigurationObject)GetInstance(cmdPageTypeType, args, true);
-                            pluginList.Add(new ConfigurationNode(o));
+                            page = (ConfigurationObject)GetInstance(pageType, args, true);
+                            pluginList.Add(new ConfigurationNode(page));
                         }
                     }
                 }
