@@ -9,7 +9,7 @@ namespace com.sap.nw.nwbc.config
     public class CfgWebbrowserFeature : ConfigurationObject
     {
 
-        private bool? bEnable;
+        private bool? _enableScriptUrlMitigation;
 
         public CfgWebbrowserFeature(bool createGuid) : base(createGuid) { }
 
@@ -22,8 +22,8 @@ namespace com.sap.nw.nwbc.config
         [PropertyID(CfgEnums.NWBC_PROPERTY_WEBBROWSER_FEATURE_URL_MITIGATION)]
         public bool? EnableScriptUrlMitigation
         {
-            get { return bEnable; }
-            set { bEnable = value; }
+            get { return _enableScriptUrlMitigation; }
+            set { _enableScriptUrlMitigation = value; }
         }
 
         [DefaultValue(NwbcBrowserEmulationModeID.Auto)]
