@@ -58,9 +58,8 @@ namespace com.sap.nw.nwbc.config
 		/// <summary>
 		/// The match is exact and case-sensitive. Null or any other text gives UNKOWN.
 		/// </summary>
-		public static SapLogonTreeTypeID ToSapLogonTreeType(this string x)
+		public static SapLogonTreeTypeID ToSapLogonTreeType(this string text)
 		{
-			string text = x;
 			if (text != null)
 			{
 				if (text == "connection")
@@ -82,9 +81,8 @@ namespace com.sap.nw.nwbc.config
 		/// The match is case-sensitive and covers upper-case names only. Null or an unknown name
 		/// falls back to SAPGUI, while the enum overload below falls back to NWBC.
 		/// </summary>
-		public static LandscapeServiceType ToServiceType(this string x)
+		public static LandscapeServiceType ToServiceType(this string text)
 		{
-			string text = x;
 			if (text != null)
 			{
 				if (text == "SAPGUI")
