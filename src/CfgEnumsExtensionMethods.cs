@@ -18,23 +18,23 @@ namespace com.sap.nw.nwbc.config
 		/// </summary>
 		public static SearchCanvasAppType Parse(this SearchCanvasAppType dummy, object CanvasAppType)
 		{
-			int num = 1;
+			int typeNumber = 1;
 			if (CanvasAppType is string)
 			{
-				// TryParse sets num to 0 when it fails, so the fallback 1 is set again.
-				if (!int.TryParse((string)CanvasAppType, out num))
+				// TryParse sets typeNumber to 0 when it fails, so the fallback 1 is set again.
+				if (!int.TryParse((string)CanvasAppType, out typeNumber))
 				{
-					num = 1;
+					typeNumber = 1;
 					Log.Warn("Conversion to SearchCanvasAppType failed: " + CanvasAppType);
 				}
 			}
 			else if (CanvasAppType is int)
 			{
-				num = (int)CanvasAppType;
+				typeNumber = (int)CanvasAppType;
 			}
 			// The cast is not range-checked, so an integer with no matching member still comes
 			// back as an undefined enum value.
-			return (SearchCanvasAppType)num;
+			return (SearchCanvasAppType)typeNumber;
 		}
 		/// <summary>
 		/// Anything not listed maps to R3, which is the same target as NWBC.
