@@ -209,9 +209,9 @@ namespace com.sap.nw.nwbc.config
             try
             {
                 var configDoc = new XDocument();
-                using (var rrSource = new FileStream(remoteOptionsPath, FileMode.Open, FileAccess.Read))
+                using (var remoteOptionsStream = new FileStream(remoteOptionsPath, FileMode.Open, FileAccess.Read))
                 {
-                    configDoc = XDocument.Load(rrSource);
+                    configDoc = XDocument.Load(remoteOptionsStream);
                 }
                 // The file must have the root NwbcRemoteOptions with a Path child. Without it, the
                 // method returns false and the local admin file is used instead.
@@ -276,24 +276,24 @@ namespace com.sap.nw.nwbc.config
                         // A failed request leaves an empty document with no root. ParseOptionsFile
                         // then finds no nodes and changes nothing, yet the method still returns
                         // true, so the local admin file is not loaded either.
-                        var logonTicketXml = new XDocument();
+                        var optionsDocument = new XDocument();
 
                         if (success)
                         {
                             if (contentString.IsSet())
                             {
-                                logonTicketXml = XDocument.Parse(contentString);
+                                optionsDocument = XDocument.Parse(contentString);
                             }
                             else if (contentStream != null)
                             {
                                 using (contentStream)
                                 {
-                                    logonTicketXml = XDocument.Load(contentStream);
+                                    optionsDocument = XDocument.Load(contentStream);
                                 }
                             }
                         }
 
-                        await ParseOptionsFile(logonTicketXml, NwbcOptionsFileType.NWBC_ADMIN_FILE).ConfigureAwait(false);
+                        await ParseOptionsFile(optionsDocument, NwbcOptionsFileType.NWBC_ADMIN_FILE).ConfigureAwait(false);
 
                         // Add new cache entry
                         if (!cacheAvailable && contentString.IsSet())
