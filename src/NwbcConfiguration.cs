@@ -448,11 +448,11 @@ namespace com.sap.nw.nwbc.config
 
                 if (type.Equals(NwbcOptionsFileType.NWBC_ADMIN_FILE))
                 {
-                    var commands =
+                    var webbrowserFeatures =
                         configDoc.XPathSelectElements(WebbrowserFeaturesTag);
-                    if (commands.IsAny())
+                    if (webbrowserFeatures.IsAny())
                     {
-                        ParseWebbrowserFeatures(commands);
+                        ParseWebbrowserFeatures(webbrowserFeatures);
                     }
                 }
 
@@ -503,11 +503,11 @@ namespace com.sap.nw.nwbc.config
             }
         }
 
-        internal void ParseWebbrowserFeatures(IEnumerable<XElement> commands)
+        internal void ParseWebbrowserFeatures(IEnumerable<XElement> webbrowserFeatures)
         {
             using var footPrint =
                 new Footprint<Ambits.Configuration>();
-            foreach (var child in commands)
+            foreach (var child in webbrowserFeatures)
             {
                 var nodeList = child.Elements();
                 foreach (XElement queryItem in nodeList)
