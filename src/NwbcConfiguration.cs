@@ -1049,7 +1049,7 @@ namespace com.sap.nw.nwbc.config
         private bool IsFunctionKeySelected(Key key)
         {
             // This relies on F1 to F24 being consecutive values in the WPF Key enumeration.
-            if ((int) key >= (int) Key.F1 && (int) key <= (int) Key.F24)
+            if (key >= Key.F1 && key <= Key.F24)
             {
                 return true;
             }
