@@ -1895,11 +1895,11 @@ namespace com.sap.nw.nwbc.config
         {
             if (ServiceAdded != null && _serviceAddedEvents.Count > 0)
             {
-                foreach (var property in _serviceAddedEvents)
+                foreach (var service in _serviceAddedEvents)
                 {
                     try
                     {
-                        ServiceAdded(property);
+                        ServiceAdded(service);
                     }
                     catch (ArgumentException e)
                     {
@@ -1907,7 +1907,7 @@ namespace com.sap.nw.nwbc.config
                     }
                     catch (Exception e)
                     {
-                        Log.LogException(e, "Firing of service added event did not work for service " + property.Name);
+                        Log.LogException(e, "Firing of service added event did not work for service " + service.Name);
                     }
                 }
 
