@@ -2364,24 +2364,24 @@ namespace com.sap.nw.nwbc.config
             registryKeyName = null;
             registryValueKind = RegistryValueKind.Unknown;
             if (member[0].GetCustomAttributes(CfgUtil.GetCustomAttributeTypeByName(
-                    CfgUtil.CustomAttributeID.RegistryFolderName), true) is Attribute[] attributes &&
-                attributes.Length > 0)
+                    CfgUtil.CustomAttributeID.RegistryFolderName), true) is Attribute[] folderNameAttributes &&
+                folderNameAttributes.Length > 0)
             {
-                registryFolderName = ((RegistryFolderName) attributes[0]).Value;
+                registryFolderName = ((RegistryFolderName) folderNameAttributes[0]).Value;
             }
 
             if (member[0].GetCustomAttributes(CfgUtil.GetCustomAttributeTypeByName(
-                    CfgUtil.CustomAttributeID.RegistryKeyName), true) is Attribute[] attributes1 &&
-                attributes1.Length > 0)
+                    CfgUtil.CustomAttributeID.RegistryKeyName), true) is Attribute[] keyNameAttributes &&
+                keyNameAttributes.Length > 0)
             {
-                registryKeyName = ((RegistryKeyName) attributes1[0]).Value;
+                registryKeyName = ((RegistryKeyName) keyNameAttributes[0]).Value;
             }
 
             if (member[0].GetCustomAttributes(CfgUtil.GetCustomAttributeTypeByName(
-                    CfgUtil.CustomAttributeID.RegistryValueKind), true) is Attribute[] attributes2 &&
-                attributes2.Length > 0)
+                    CfgUtil.CustomAttributeID.RegistryValueKind), true) is Attribute[] valueKindAttributes &&
+                valueKindAttributes.Length > 0)
             {
-                var kind = ((PluginRegistryValueKind) attributes2[0]).Value;
+                var kind = ((PluginRegistryValueKind) valueKindAttributes[0]).Value;
                 // The plugin value kind is mapped to the Win32 one by name, so the names of both
                 // enumerations must match.
                 registryValueKind = (RegistryValueKind) Enum.Parse(typeof(RegistryValueKind), kind);
