@@ -1602,7 +1602,7 @@ namespace com.sap.nw.nwbc.config
                 var type = singleSettings.GetType();
                 string path, keyName;
                 RegistryValueKind kind;
-                GetRegitryPropertyAttributes(property, type, out path, out keyName, out kind);
+                GetRegistryPropertyAttributes(property, type, out path, out keyName, out kind);
 
                 object result = CfgUtil.GetRegistryPathByKeyName(keyName, path);
                 // Registry text is lowercased before mapping. An empty or missing value maps to
@@ -2335,7 +2335,7 @@ namespace com.sap.nw.nwbc.config
             var type = cfgObject.GetType();
             string path, keyName;
             RegistryValueKind kind;
-            GetRegitryPropertyAttributes(property, type, out path, out keyName, out kind);
+            GetRegistryPropertyAttributes(property, type, out path, out keyName, out kind);
             var newProperty = type.GetProperty(CfgUtil.GetMemberNameByPropertyID(propertyId));
             var value = newProperty.GetValue(cfgObject, null);
             // Booleans are stored as "1" or "0". The value kind comes from the property's
@@ -2356,7 +2356,7 @@ namespace com.sap.nw.nwbc.config
             }
         }
 
-        private static void GetRegitryPropertyAttributes(PropertyInfo property, Type type, out string registryFolderName,
+        private static void GetRegistryPropertyAttributes(PropertyInfo property, Type type, out string registryFolderName,
             out string registryKeyName, out RegistryValueKind registryValueKind)
         {
             var member = type.GetMember(property.Name);
