@@ -2390,21 +2390,21 @@ namespace com.sap.nw.nwbc.config
 
         internal void ShowMessageBoxOkCancel(string title, string message)
         {
-            var button1Label = Translation.Get(NwbcTextID.SH_OK_BUTTON);
-            var button2Label = Translation.Get(NwbcTextID.SH_CANCEL_BUTTON);
-            bool result;
+            var okLabel = Translation.Get(NwbcTextID.SH_OK_BUTTON);
+            var cancelLabel = Translation.Get(NwbcTextID.SH_CANCEL_BUTTON);
+            bool isCanceled;
 
             if (_dialogInterface == null)
             {
                 // Choosing Cancel ends the client right away. OK returns, and loading goes on.
-                result = System.Windows.Forms.MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Error).Equals(DialogResult.Cancel);
+                isCanceled = System.Windows.Forms.MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Error).Equals(DialogResult.Cancel);
             }
             else
             {
-                result = _dialogInterface.Show(title, message, MessageIcon.Error, true, button1Label, button1Label, button2Label).Equals(button2Label);
+                isCanceled = _dialogInterface.Show(title, message, MessageIcon.Error, true, okLabel, okLabel, cancelLabel).Equals(cancelLabel);
             }
 
-            if (result)
+            if (isCanceled)
             {
                 Log.Warn("Current process was canceled by user");
                 System.Diagnostics.Process.GetCurrentProcess().Close();
@@ -2432,7 +2432,7 @@ namespace com.sap.nw.nwbc.config
 
         public void ShowMessageBoxAndCloseClient(string message, string title, bool closeClient = true)
         {
-            var button1Label = Translation.Get(NwbcTextID.SH_OK_BUTTON);
+            var okLabel = Translation.Get(NwbcTextID.SH_OK_BUTTON);
 
             if (_dialogInterface == null)
             {
@@ -2440,7 +2440,7 @@ namespace com.sap.nw.nwbc.config
             }
             else
             {
-                _dialogInterface.Show(title, message, MessageIcon.Error, false, button1Label, button1Label);
+                _dialogInterface.Show(title, message, MessageIcon.Error, false, okLabel, okLabel);
             }
 
             if (!closeClient) return;
