@@ -333,10 +333,10 @@ namespace com.sap.nw.nwbc.config
 
         internal void SetExpectedCharacterCount(CfgProperty cfgProperty)
         {
-            int? expectedCaracterCount = GetIntegerValueByCustomAttribute(cfgProperty.MemberName, CfgUtil.CustomAttributeID.ExpectedCharacterCount);
-            if (expectedCaracterCount != null)
+            int? expectedCharacterCount = GetIntegerValueByCustomAttribute(cfgProperty.MemberName, CfgUtil.CustomAttributeID.ExpectedCharacterCount);
+            if (expectedCharacterCount != null)
             {
-                cfgProperty.ExpectedCharacterCount = (int)expectedCaracterCount;
+                cfgProperty.ExpectedCharacterCount = (int)expectedCharacterCount;
             }
         }
 

@@ -2075,14 +2075,14 @@ namespace com.sap.nw.nwbc.config
                     continue;
                 }
 
-                var modifiyerKeys = childNode.Element("ModifierKeys");
+                var modifierKeys = childNode.Element("ModifierKeys");
                 var key = childNode.Element("Key");
-                if (modifiyerKeys == null || key == null)
+                if (modifierKeys == null || key == null)
                 {
                     return false;
                 }
 
-                modifiyerKeys.Value = cfgCommand.ModifierKeys.ToString();
+                modifierKeys.Value = cfgCommand.ModifierKeys.ToString();
                 key.Value = cfgCommand.Key.ToString();
                 return true;
             }
