@@ -2514,12 +2514,12 @@ namespace com.sap.nw.nwbc.config
             _serviceRenamedEvents.Add(configObject, value);
         }
 
-        private void TryToSetActiveConnectionIfActiveConnectionWasChanged(string oldBagName, string newBagName)
+        private void TryToSetActiveConnectionIfActiveConnectionWasChanged(string oldName, string newName)
         {
             var activeConnection = GetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_ACTIVE_CONNECTION_GUID) as string;
-            if (activeConnection != null && activeConnection.IsSet() && activeConnection.Equals(oldBagName))
+            if (activeConnection != null && activeConnection.IsSet() && activeConnection.Equals(oldName))
             {
-                SetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_ACTIVE_CONNECTION_GUID, newBagName);
+                SetSinglePropertyValue(CfgEnums.NWBC_PROPERTY_ACTIVE_CONNECTION_GUID, newName);
             }
         }
 
