@@ -341,10 +341,10 @@ namespace com.sap.nw.nwbc.config
         // Throws exception if loading file in XMLDocument or General UI showing of popup failed 
         private async Task LoadOptionsFile(NwbcOptionsFileType type, string filePath)
         {
-            var paramsAdmin = new PerformanceKpiBits();
-            paramsAdmin.Set(PerformanceKpiBits.END_TO_END_RESPONSE_TIME);
-            paramsAdmin.Set(PerformanceKpiBits.CPU_MEMORY_CHANGES);
-            PerformanceMeasurement.StartMeasurement(PerformanceMeasurement.MeasurementScenario.Configuration, paramsAdmin);
+            var kpiMask = new PerformanceKpiBits();
+            kpiMask.Set(PerformanceKpiBits.END_TO_END_RESPONSE_TIME);
+            kpiMask.Set(PerformanceKpiBits.CPU_MEMORY_CHANGES);
+            PerformanceMeasurement.StartMeasurement(PerformanceMeasurement.MeasurementScenario.Configuration, kpiMask);
 
             using var footPrint =
                 new Footprint<Ambits.Configuration>(@"Loading of " + type + " file from : " + filePath);
