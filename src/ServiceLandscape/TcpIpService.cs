@@ -89,36 +89,34 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 				// produce empty tokens, which are skipped below.
 				line = line.Replace("\t", " ");
 			}
-			string[] array = line.Split(' ');
-			foreach (string text in array)
+			foreach (string token in line.Split(' '))
 			{
-				if (!text.IsSet())
+				if (!token.IsSet())
 				{
 					continue;
 				}
 				// The first "sapms" token names the service. Every later "sapms" token becomes an
 				// alias that shares the port and class already parsed.
-				if (!Service.IsSet() && text.IsSet() && text.Contains("sapms"))
+				if (!Service.IsSet() && token.IsSet() && token.Contains("sapms"))
 				{
-					Service = text.Replace("sapms", string.Empty);
+					Service = token.Replace("sapms", string.Empty);
 				}
-				else if (!PortNumber.IsSet() && !Class.IsSet() && text.Contains("/"))
+				else if (!PortNumber.IsSet() && !Class.IsSet() && token.Contains("/"))
 				{
-					string[] array2 = text.Split('/');
+					string[] portAndClass = token.Split('/');
 					// The token is taken only in the exact port/protocol form. Anything else
 					// leaves both fields unset, so a later slash token may still fill them.
-					if (array2.Length == 2)
+					if (portAndClass.Length == 2)
 					{
-						PortNumber = array2[0];
-						Class = array2[1];
+						PortNumber = portAndClass[0];
+						Class = portAndClass[1];
 					}
 				}
-				else if (!text.Contains("#") && text.IsSet() && text.Contains("sapms"))
+				else if (!token.Contains("#") && token.IsSet() && token.Contains("sapms"))
 				{
-					string text2 = text.Replace("sapms", string.Empty);
 					TcpIpService tcpIpService = new TcpIpService
 					{
-						Service = text2,
+						Service = token.Replace("sapms", string.Empty),
 						PortNumber = PortNumber,
 						Class = Class
 					};
@@ -129,12 +127,11 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 					// Dictionary.Add throws when the same alias name appears twice on one line.
 					Aliases.Add(tcpIpService.Service, tcpIpService);
 				}
-				else if (!Description.IsSet() && text.Contains("#"))
+				else if (!Description.IsSet() && token.Contains("#"))
 				{
 					// The description runs from the first '#' in the whole line to its end.
 					// Parsing stops there, so nothing after the comment marker is read.
-					int num = line.IndexOf('#');
-					Description = line.Substring(num);
+					Description = line.Substring(line.IndexOf('#'));
 					return;
 				}
 			}
