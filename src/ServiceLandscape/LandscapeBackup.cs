@@ -77,25 +77,25 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 		/// </summary>
 		public void ValidateGuids()
 		{
-			foreach (LandscapeService service2 in Services)
+			foreach (LandscapeService backupService in Services)
 			{
-				ILandscapeItem service = LandscapeLocal.Instance.GetServiceByName(service2.Name);
-				if (service == null || service.GetType() != service2.GetType())
+				ILandscapeItem localService = LandscapeLocal.Instance.GetServiceByName(backupService.Name);
+				if (localService == null || localService.GetType() != backupService.GetType())
 				{
 					continue;
 				}
-				WorkspaceItem workspaceItem = LandscapeLocal.Instance.GetWorkspaceItemByServiceId(service.GUID);
+				WorkspaceItem workspaceItem = LandscapeLocal.Instance.GetWorkspaceItemByServiceId(localService.GUID);
 				if (workspaceItem == null)
 				{
 					continue;
 				}
-				WorkspaceItem workspaceItemByServiceId = GetWorkspaceItemByServiceId(service2.GUID);
-				if (workspaceItemByServiceId != null && !AreBothItemsFromSameWorkspaceStructure(workspaceItem, workspaceItemByServiceId))
+				WorkspaceItem backupWorkspaceItem = GetWorkspaceItemByServiceId(backupService.GUID);
+				if (backupWorkspaceItem != null && !AreBothItemsFromSameWorkspaceStructure(workspaceItem, backupWorkspaceItem))
 				{
 					// The element keeps its place in the file; Save finds it by GUID.
-					CfgUtil.GetServiceAsXElementByGuid(service.GUID, LandscapeLocal.Instance.LandscapeAsXDocument?.Root?.Element("Services"))?.SetAttributeValue("uuid", service2.GUID);
-					service.GUID = service2.GUID;
-					workspaceItem.ServiceId = service2.GUID;
+					CfgUtil.GetServiceAsXElementByGuid(localService.GUID, LandscapeLocal.Instance.LandscapeAsXDocument?.Root?.Element("Services"))?.SetAttributeValue("uuid", backupService.GUID);
+					localService.GUID = backupService.GUID;
+					workspaceItem.ServiceId = backupService.GUID;
 				}
 			}
 			LandscapeLocal.Instance.Save();
