@@ -59,7 +59,6 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 		{
 			_workspaces = new List<Workspace>();
 			_services = new List<LandscapeService>();
-			bool result = false;
 			Uri uri = ConvertUtils.CreateUriAndDotEscape(_landscapeFilePath);
 			if (uri == null)
 			{
@@ -70,7 +69,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 			// schemes keep the original string.
 			_landscapeFilePath = ((uri.Scheme == "file") ? uri.LocalPath : _landscapeFilePath);
 			Log.Debug("Include after scheme validation, path = " + _landscapeFilePath);
-			result = await GetLandscapeContent();
+			bool result = await GetLandscapeContent();
 			if (!result)
 			{
 				// A failed load clears the path, and callers can test it for null to detect an

@@ -62,8 +62,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 PerformanceMeasurement.StartMeasurement(PerformanceMeasurement.MeasurementScenario.NWBC_START_MS_INDEX, kpiMask);
                 using (new Footprint<Ambits.Configuration>("Initialize local(user) SAP UI landscape data"))
                 {
-                    string result = await CfgUtil.GetLandscapeLocalFilePath();
-                    _landscapeFilePath = result;
+                    _landscapeFilePath = await CfgUtil.GetLandscapeLocalFilePath();
                     Instance.InitializeBase();
                     var loaded = await Instance.LoadLandscapeFile();
                     if (loaded)
@@ -215,8 +214,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 Instance.Services.Clear();
             }
             IncludesInternal.Clear();
-            string landscapeFilePath = await CfgUtil.GetLandscapeLocalFilePath();
-            _landscapeFilePath = landscapeFilePath;
+            _landscapeFilePath = await CfgUtil.GetLandscapeLocalFilePath();
             ResetLandscapeAsXDocument();
             await Initialize(NwbcConfiguration.Instance, initializeGlobal);
         }
