@@ -626,10 +626,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  public virtual void Save()
  {
   // update xml document
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + (object) this)
-   }))
+  using (new Footprint<Configuration>("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + (object) this))
   {
    try
    {
@@ -646,10 +643,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
      // Records the local time of the last successful write; the field is static and shared by all
      // accessors.
      LastUpdateTimeOfLocalLandscapeFile = DateTime.Now;
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Landscape data was successfully saved to: " + LandscapeFilePath)
-      });
+     Log<Configuration>.Verbose("Landscape data was successfully saved to: " + LandscapeFilePath);
     }
    }
    catch (Exception ex)
@@ -666,10 +660,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  private bool UpdateLandscapeXmlDocument()
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) "Update Xml before save"
-   }))
+  using (new Footprint<Configuration>("Update Xml before save"))
   {
    try
    {
@@ -690,10 +681,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     IList<LandscapeService> services = GetAllServicesToBeSaved();
     if (services != null && services.IsAny())
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Update services, there are: " + (object) services.Count + " services to be saved")
-      });
+     Log<Configuration>.Verbose("Update services, there are: " + (object) services.Count + " services to be saved");
      XElement serviceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Services");
      if (serviceParent == null)
      {
@@ -707,11 +695,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     List<Workspace> saveableWorkspaces = GetAllWorkspacesToBeSaved();
     if (saveableWorkspaces != null && saveableWorkspaces.IsAny())
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Update workspaces, there are: " + (object) saveableWorkspaces.Count +
-                 " workspaces to be saved")
-      });
+     Log<Configuration>.Verbose("Update workspaces, there are: " + (object) saveableWorkspaces.Count + " workspaces to be saved");
      XElement workspaceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Workspaces");
      if (workspaceParent == null)
      {
@@ -730,11 +714,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     {
      if (this is LandscapeGlobal)
      {
-      Log<Configuration>.Verbose(new object[1]
-       {
-        (object) ("Update message servers, there are: " + (object) messageServers.Count() +
-                  " message servers to be saved")
-       });
+      Log<Configuration>.Verbose("Update message servers, there are: " + (object) messageServers.Count() + " message servers to be saved");
       XElement messageserverParent =
        this._landscapeAsXDocument.XPathSelectElement("/Landscape/Messageservers");
       if (messageserverParent == null)
@@ -1376,11 +1356,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  internal void InitializeBase()
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Trying to call sap gui migration tool from: " +
-              (LandscapeMigrationTool.SapGuiMigrationToolPath))
-   }))
+  using (new Footprint<Configuration>("Trying to call sap gui migration tool from: " + LandscapeMigrationTool.SapGuiMigrationToolPath))
   {
    _workspaces = new List<Workspace>();
    _services = new List<LandscapeService>();
@@ -1388,33 +1364,19 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
    if (!SapguiEnvironment.IsWinguiInstalled)
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "Migraiton tool will be not called because SAP GUI is not installed"
-     });
+    Log<Configuration>.Verbose("Migraiton tool will be not called because SAP GUI is not installed");
    }
    else if (ConfigManager.Instance.ReadValue<bool>(ConfigEntry.DontUseSapGuiMigrationTool))
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "Migraiton tool will be not called because of activated property DontUseSapGuiMigrationTool"
-     });
+    Log<Configuration>.Verbose("Migraiton tool will be not called because of activated property DontUseSapGuiMigrationTool");
    }
    else
    {
     try
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) "Execute migration check by SAP GUI migration tool"
-      });
+     Log<Configuration>.Verbose("Execute migration check by SAP GUI migration tool");
      var migrationResult = SAPGUILandscapeTools.ExecuteLandscapeMigrationCheck();
-     Log.Verbose(new object[1]
-      {
-       (object) ("Migration check returns : " + migrationResult.ToString())
-      });
+     Log.Verbose("Migration check returns : " + migrationResult.ToString());
     }
     catch (Exception ex)
     {
@@ -1431,10 +1393,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  internal async Task<bool> LoadLandscapeFile() {
   var result = false;
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Load landscape file from: " + LandscapeFilePath)
-   }))
+  using (new Footprint<Configuration>("Load landscape file from: " + LandscapeFilePath))
   {
    try
    {
@@ -1460,27 +1419,17 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
      }
      else
      {
-      Log<Configuration>.Verbose(new object[1]
-       {
-        (object) ("Ignoring already loaded landscape file from: " + LandscapeFilePath)
-       });
+      Log<Configuration>.Verbose("Ignoring already loaded landscape file from: " + LandscapeFilePath);
      }
     }
     else
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) "Failed to load landscape file, LandscapeAsXDocument is null"
-      });
+     Log<Configuration>.Verbose("Failed to load landscape file, LandscapeAsXDocument is null");
     }
    }
    catch (Exception ex)
    {
-    Log<Configuration>.Error(new object[2]
-     {
-      (object) ("Failed to read landscape file from: " + LandscapeFilePath),
-      (object) ex.Message
-     });
+    Log<Configuration>.Error("Failed to read landscape file from: " + LandscapeFilePath, ex.Message);
    }
   }
 
@@ -1585,10 +1534,7 @@ landscapeFilePath = landscapeFilePath.Trim();
 
  public async Task LoadLandscapeAsXDocument()
  {
-  Log<Configuration>.Verbose(new object[1]
-   {
-    (object) ("Loading of Landscape as XDocument for " + (object) this + ", from: " + LandscapeFilePath)
-   });
+  Log<Configuration>.Verbose("Loading of Landscape as XDocument for " + (object) this + ", from: " + LandscapeFilePath);
   _landscapeAsXDocument = new XDocument();
   try
   {
@@ -1602,10 +1548,7 @@ landscapeFilePath = landscapeFilePath.Trim();
     isCached = NeedsToBeCached(lastModifiedOfDestination, out cachedContent);
    }  
      
-   Log<Configuration>.Verbose(new object[1]
-    {
-     (object) ("    Cache is needed for loaded data: " + (object) isCached)
-    });
+   Log<Configuration>.Verbose("    Cache is needed for loaded data: " + (object) isCached);
    var isUrl = WebUtil.IsUrlDestination(LandscapeFilePath);
    var isUriFile = WebUtil.IsUriFileDestination(LandscapeFilePath);
    var exists = WebUtil.FileExists(LandscapeFilePath);
@@ -1620,35 +1563,23 @@ landscapeFilePath = landscapeFilePath.Trim();
     } else if (cachedContent is string) {
      _landscapeAsXDocument = XDocument.Parse(cachedContent as string);
     }
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape is loaded from cache")
-     });
+    Log<Configuration>.Verbose("    Landscape is loaded from cache");
    }
    else if ((!exists) && !File.Exists(LandscapeFilePath) && (!isUrl && !isUriFile))
    // landscape does not exist, try to create one
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape path: " + LandscapeFilePath + " do not exist, try to create it")
-     });
+    Log<Configuration>.Verbose("    Landscape path: " + LandscapeFilePath + " do not exist, try to create it");
     var directory = Path.GetDirectoryName(LandscapeFilePath);
     if (directory != null && !Directory.Exists(directory)) {
      Directory.CreateDirectory(directory);
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("    Landscape directory: " + directory + " did not exist and was created")
-      });
+     Log<Configuration>.Verbose("    Landscape directory: " + directory + " did not exist and was created");
     }
    }
    else
    {
     if (isUrl) // load landscape data from external destination
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("    Trying to load Landscape from url destination: " + LandscapeFilePath)
-      });
+     Log<Configuration>.Verbose("    Trying to load Landscape from url destination: " + LandscapeFilePath);
      using (var response = await WebUtil.SendHttpRequestAsync(LandscapeFilePath))
      {
       if (response.IsSuccessful) {
@@ -1657,11 +1588,7 @@ landscapeFilePath = landscapeFilePath.Trim();
        _landscapeAsXDocument = XDocument.Parse(response.ContentString);
        // after we load content we need to cache it 
        // data coming from http don't have lastModified attribute
-       Log<Configuration>.Verbose(new object[1]
-        {
-         (object) ("    Landscape data was loaded from URL destination: " +
-                   LandscapeFilePath)
-        });
+       Log<Configuration>.Verbose("    Landscape data was loaded from URL destination: " + LandscapeFilePath);
        isCached = true;
       }
       else if (response.AbortReason.IsSet())
@@ -1684,21 +1611,18 @@ landscapeFilePath = landscapeFilePath.Trim();
     CfgUtil.UpdateCache(_landscapeAsXDocument.ToString(), LandscapeFilePath,
      lastModifiedOfDestination,
      CacheManagerType.CfgCacheManager, 3);
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape data was cached, last modified: " + lastModifiedOfDestination)
-     });
+    Log<Configuration>.Verbose("    Landscape data was cached, last modified: " + lastModifiedOfDestination);
    }
   }
   catch (Exception ex)
   {
    Log.LogException(ex, "Failed to get landscape as document from: " + LandscapeFilePath);
-   var str1 = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE, new object[0]);
+   var str1 = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE);
    var message = this is LandscapeLocal
     ? Translation.Get(NwbcTextID.SH_LOAD_FILE_FAILED,
-     new object[2] {LandscapeFilePath, ex.Message})
+     LandscapeFilePath, ex.Message)
     : Translation.Get(NwbcTextID.SH_LOAD_LANDSCAPE_FILE_FAILED,
-     new object[2] {LandscapeFilePath, ex.Message});
+     LandscapeFilePath, ex.Message);
    var str2 = message;
    // Cancel ends the whole client process at once. OK continues with whatever document could be
    // built.
@@ -1718,11 +1642,7 @@ landscapeFilePath = landscapeFilePath.Trim();
    {
     XElement xElement = new XElement("Landscape");
     _landscapeAsXDocument.Add(xElement);
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "    LandscapeXDocument was not loaded but created as empty XDocument with root element"
-     });
+    Log<Configuration>.Verbose("    LandscapeXDocument was not loaded but created as empty XDocument with root element");
    }
 
    // The Local workspace is added only when the document has no workspace at all; any existing
@@ -1736,15 +1656,9 @@ landscapeFilePath = landscapeFilePath.Trim();
     if (!WebUtil.IsUrlDestination(LandscapeFilePath) && CfgUtil.IsFileAccessible(LandscapeFilePath))
     {
      _landscapeAsXDocument.Save(LandscapeFilePath);
-     Log.Verbose(new object[1]
-      {
-       (object) ("Landscape file : " + LandscapeFilePath + " was saved")
-      });
+     Log.Verbose("Landscape file : " + LandscapeFilePath + " was saved");
     }
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) "    Local workspace added into landscape file"
-     });
+    Log<Configuration>.Verbose("    Local workspace added into landscape file");
    }
   }
  }
@@ -1860,10 +1774,7 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 /// </summary>
                                 protected async Task LoadIniSystemsAsLandscapeServices(string iniPath)
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) "Load ini file systems, convert them into landscape format"
-   }))
+  using (new Footprint<Configuration>("Load ini file systems, convert them into landscape format"))
   {
    try
    {
@@ -1942,10 +1853,7 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 }
 
                                 protected async Task LoadIniShortcutsAsLandscapeServices(string iniPath) {
-                                    using (new Footprint<Configuration>(new object[1]
-                    {
-                     (object) "Load ini file shortcuts, convert them into landscape format"
-                    }))
+                                    using (new Footprint<Configuration>("Load ini file shortcuts, convert them into landscape format"))
   {
    try
    {
