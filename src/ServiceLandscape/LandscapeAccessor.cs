@@ -71,7 +71,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  }
 
  public virtual string LandscapeFilePath {
-                                                                                                                                get { return (string)null; }
+                                                                                                                                get { return null; }
                                                                                                                                 protected internal set { }
                                                                                                                             }
 
@@ -626,7 +626,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  public virtual void Save()
  {
   // update xml document
-  using (new Footprint<Configuration>("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + (object) this))
+  using (new Footprint<Configuration>("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + this))
   {
    try
    {
@@ -666,41 +666,41 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
    {
     if (LandscapeAsXDocument == null)
      return false;
-    XElement xelLandscape = LandscapeAsXDocument.Element((XName) "Landscape");
+    XElement xelLandscape = LandscapeAsXDocument.Element("Landscape");
     if (xelLandscape == null)
     {
-     xelLandscape = new XElement((XName) "Landscape");
-     LandscapeAsXDocument.Add((object) xelLandscape);
+     xelLandscape = new XElement("Landscape");
+     LandscapeAsXDocument.Add(xelLandscape);
     }
-    xelLandscape.SetAttributeValue((XName) "version", (object) "1");
+    xelLandscape.SetAttributeValue("version", "1");
     // Converted to UTC, and the trailing Z is written literally after seconds, with no fractions.
-    xelLandscape.SetAttributeValue((XName) "updated",
-      (object) DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ssZ"));
-    xelLandscape.SetAttributeValue((XName) "generator", (object) "NWBC 6.5");
+    xelLandscape.SetAttributeValue("updated",
+      DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ssZ"));
+    xelLandscape.SetAttributeValue("generator", "NWBC 6.5");
     // update services
     IList<LandscapeService> services = GetAllServicesToBeSaved();
     if (services != null && services.IsAny())
     {
-     Log<Configuration>.Verbose("Update services, there are: " + (object) services.Count + " services to be saved");
+     Log<Configuration>.Verbose("Update services, there are: " + services.Count + " services to be saved");
      XElement serviceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Services");
      if (serviceParent == null)
      {
-      serviceParent = new XElement((XName) "Services");
-      xelLandscape.Add((object) serviceParent);
+      serviceParent = new XElement("Services");
+      xelLandscape.Add(serviceParent);
      }
-     foreach (LandscapeService service in (IEnumerable<LandscapeService>) services)
+     foreach (LandscapeService service in services)
       AlignServicePropertiesWithXmlDocument(service, serviceParent);
     }
     // update workspaces
     List<Workspace> saveableWorkspaces = GetAllWorkspacesToBeSaved();
     if (saveableWorkspaces != null && saveableWorkspaces.IsAny())
     {
-     Log<Configuration>.Verbose("Update workspaces, there are: " + (object) saveableWorkspaces.Count + " workspaces to be saved");
+     Log<Configuration>.Verbose("Update workspaces, there are: " + saveableWorkspaces.Count + " workspaces to be saved");
      XElement workspaceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Workspaces");
      if (workspaceParent == null)
      {
-      workspaceParent = new XElement((XName) "Workspaces");
-      xelLandscape.Add((object) workspaceParent);
+      workspaceParent = new XElement("Workspaces");
+      xelLandscape.Add(workspaceParent);
      }
      foreach (Workspace workspace in saveableWorkspaces)
       AppendWorkspacePropertiesToXmlDocument(workspace, workspaceParent);
@@ -714,17 +714,17 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     {
      if (this is LandscapeGlobal)
      {
-      Log<Configuration>.Verbose("Update message servers, there are: " + (object) messageServers.Count() + " message servers to be saved");
+      Log<Configuration>.Verbose("Update message servers, there are: " + messageServers.Count() + " message servers to be saved");
       XElement messageserverParent =
        this._landscapeAsXDocument.XPathSelectElement("/Landscape/Messageservers");
       if (messageserverParent == null)
       {
-       messageserverParent = new XElement((XName) "Messageservers");
-       xelLandscape.Add((object) messageserverParent);
+       messageserverParent = new XElement("Messageservers");
+       xelLandscape.Add(messageserverParent);
       }
       foreach (MessageServer messageServer in messageServers)
       {
-       XElement messageserverXml = (XElement) null;
+       XElement messageserverXml = null;
        // A server without a GUID cannot be matched to an existing element, so it is always
        // appended as a new element.
        if (messageServer.GUID.IsSet())
@@ -737,19 +737,19 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
        }
        else
        {
-        parentXdoc = new XElement((XName) "Messageserver");
-        messageserverParent.Add((object) parentXdoc);
+        parentXdoc = new XElement("Messageserver");
+        messageserverParent.Add(parentXdoc);
        }
        if (messageServer.GUID.IsSet())
-        parentXdoc.SetAttributeValue((XName) "uuid", (object) messageServer.GUID);
+        parentXdoc.SetAttributeValue("uuid", messageServer.GUID);
        if (messageServer.Name.IsSet())
-        parentXdoc.SetAttributeValue((XName) "name", (object) messageServer.Name);
+        parentXdoc.SetAttributeValue("name", messageServer.Name);
        if (messageServer.Description.IsSet())
-        parentXdoc.SetAttributeValue((XName) "description", (object) messageServer.Description);
+        parentXdoc.SetAttributeValue("description", messageServer.Description);
        if (messageServer.Host.IsSet())
-        parentXdoc.SetAttributeValue((XName) "host", (object) messageServer.Host);
+        parentXdoc.SetAttributeValue("host", messageServer.Host);
        if (messageServer.Port.IsSet())
-        parentXdoc.SetAttributeValue((XName) "port", (object) messageServer.Port);
+        parentXdoc.SetAttributeValue("port", messageServer.Port);
       }
      }
     }
@@ -1534,7 +1534,7 @@ landscapeFilePath = landscapeFilePath.Trim();
 
  public async Task LoadLandscapeAsXDocument()
  {
-  Log<Configuration>.Verbose("Loading of Landscape as XDocument for " + (object) this + ", from: " + LandscapeFilePath);
+  Log<Configuration>.Verbose("Loading of Landscape as XDocument for " + this + ", from: " + LandscapeFilePath);
   _landscapeAsXDocument = new XDocument();
   try
   {
@@ -1548,7 +1548,7 @@ landscapeFilePath = landscapeFilePath.Trim();
     isCached = NeedsToBeCached(lastModifiedOfDestination, out cachedContent);
    }  
      
-   Log<Configuration>.Verbose("    Cache is needed for loaded data: " + (object) isCached);
+   Log<Configuration>.Verbose("    Cache is needed for loaded data: " + isCached);
    var isUrl = WebUtil.IsUrlDestination(LandscapeFilePath);
    var isUriFile = WebUtil.IsUriFileDestination(LandscapeFilePath);
    var exists = WebUtil.FileExists(LandscapeFilePath);
@@ -1678,7 +1678,7 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 /// </summary>
                                 private bool LoadXmlFile()
  {
-  Log<Configuration>.Verbose((object) ("    Trying to load Landscape from: " + LandscapeFilePath));
+  Log<Configuration>.Verbose("    Trying to load Landscape from: " + LandscapeFilePath);
   if (SystemUtil.IsFileNameSecure(LandscapeFilePath))
   {
    const int attempts = 3;
@@ -1687,21 +1687,21 @@ landscapeFilePath = landscapeFilePath.Trim();
     try
     {
      FileStream fileStream = new FileStream(LandscapeFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-     StreamReader streamReader = new StreamReader((Stream) fileStream);
+     StreamReader streamReader = new StreamReader(fileStream);
      // Disposing the reader also closes the underlying FileStream.
      using (streamReader)
      {
-      _landscapeAsXDocument = XDocument.Load((TextReader) streamReader);
+      _landscapeAsXDocument = XDocument.Load(streamReader);
       return true;
      }
     }
     catch (IOException ex) when (index <= attempts)
     {
-     Log.Warn("It was not possible to load file : " + LandscapeFilePath, (Exception) ex);
+     Log.Warn("It was not possible to load file : " + LandscapeFilePath, ex);
      Thread.Sleep(LandscapeAccessor.DelayOnRetry);
     }
    }
-   Log<Configuration>.Verbose((object) ("    Landscape data was loaded from : " + LandscapeFilePath));
+   Log<Configuration>.Verbose("    Landscape data was loaded from : " + LandscapeFilePath);
   }
   return false;
  }
@@ -1829,7 +1829,7 @@ landscapeFilePath = landscapeFilePath.Trim();
         lsObject.RouterID = router.GUID;
        }
       }
-      Log.Verbose((object) ("Following system converted into landscape configurationObject and added into landscape: " + (object) lsObject));
+      Log.Verbose("Following system converted into landscape configurationObject and added into landscape: " + lsObject);
       LandscapeLocal.Instance.Services.Add(lsObject);
 
       // When a logon tree file exists, the tree decides where systems appear, so imported services
@@ -1883,8 +1883,8 @@ landscapeFilePath = landscapeFilePath.Trim();
        Type = NwbcConnectionTypeID.SAPGUI_SHORTCUT,
        ToBeSaved = true
       };
-      Log.Verbose((object) ("Following system converted into landscape service and added into landscape: " +
-                  lsObject.Name));
+      Log.Verbose("Following system converted into landscape service and added into landscape: " +
+                  lsObject.Name);
       LandscapeLocal.Instance.Services.Add(lsObject);
 
       if (LandscapeLocal.Instance.ExistSapLogonTree() == false) {
