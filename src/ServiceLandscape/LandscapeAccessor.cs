@@ -1617,16 +1617,15 @@ landscapeFilePath = landscapeFilePath.Trim();
   catch (Exception ex)
   {
    Log.LogException(ex, "Failed to get landscape as document from: " + LandscapeFilePath);
-   var str1 = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE);
+   var title = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE);
    var message = this is LandscapeLocal
     ? Translation.Get(NwbcTextID.SH_LOAD_FILE_FAILED,
      LandscapeFilePath, ex.Message)
     : Translation.Get(NwbcTextID.SH_LOAD_LANDSCAPE_FILE_FAILED,
      LandscapeFilePath, ex.Message);
-   var str2 = message;
    // Cancel ends the whole client process at once. OK continues with whatever document could be
    // built.
-   if (MessageBox.Show(str2, str1, MessageBoxButtons.OKCancel, MessageBoxIcon.Hand)
+   if (MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Hand)
     .Equals(DialogResult.Cancel))
    {
     Log.Warn("Current process was canceled by user");
