@@ -1610,7 +1610,7 @@ landscapeFilePath = landscapeFilePath.Trim();
    {
     CfgUtil.UpdateCache(_landscapeAsXDocument.ToString(), LandscapeFilePath,
      lastModifiedOfDestination,
-     CacheManagerType.CfgCacheManager, 3);
+     CacheManagerType.CfgCacheManager, NumberOfRetries);
     Log<Configuration>.Verbose("    Landscape data was cached, last modified: " + lastModifiedOfDestination);
    }
   }
@@ -1680,8 +1680,7 @@ landscapeFilePath = landscapeFilePath.Trim();
   Log<Configuration>.Verbose("    Trying to load Landscape from: " + LandscapeFilePath);
   if (SystemUtil.IsFileNameSecure(LandscapeFilePath))
   {
-   const int attempts = 3;
-   for (int index = 1; index <= attempts; ++index)
+   for (int index = 1; index <= NumberOfRetries; ++index)
    {
     try
     {
@@ -1694,7 +1693,7 @@ landscapeFilePath = landscapeFilePath.Trim();
       return true;
      }
     }
-    catch (IOException ex) when (index <= attempts)
+    catch (IOException ex) when (index <= NumberOfRetries)
     {
      Log.Warn("It was not possible to load file : " + LandscapeFilePath, ex);
      Thread.Sleep(LandscapeAccessor.DelayOnRetry);
