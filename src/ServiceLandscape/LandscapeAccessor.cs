@@ -896,10 +896,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// <summary>
  /// Same rule for child elements: an element with no text stays.
  /// </summary>
- private static void RemoveElementIfItExists(XElement element, string attributeName) {
-  var attrib = element.Element(attributeName);
-  if (attrib != null && !string.IsNullOrEmpty(attrib.Value)) {
-   attrib.Remove();
+ private static void RemoveElementIfItExists(XElement element, string elementName) {
+  var childElement = element.Element(elementName);
+  if (childElement != null && !string.IsNullOrEmpty(childElement.Value)) {
+   childElement.Remove();
   }
  }
 
@@ -1719,10 +1719,10 @@ landscapeFilePath = landscapeFilePath.Trim();
                                         return false;
 
                                     foreach (var item in workspaceXmlItems) {
-                                        var guidAttribute = item.Attribute("name");
+                                        var nameAttribute = item.Attribute("name");
 
-                                        if (guidAttribute != null) {
-                                            var name = guidAttribute.Value;
+                                        if (nameAttribute != null) {
+                                            var name = nameAttribute.Value;
                                             // The Local workspace is found by its name attribute,
                                             // compared case-insensitively; the uuid plays no part.
                                             if (name.IsSet() && (name.ToLowerInvariant().Equals("local"))) {
