@@ -171,7 +171,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                 // node.
                 WorkspaceNode workspaceNode = parentNode == null ?
                                 new Workspace(false) :
-                                 (WorkspaceNode)new WorkspaceNode(false)  ;
+                                 new WorkspaceNode(false)  ;
 
                 if (workspaceNode is Workspace)
                 {
@@ -436,7 +436,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
                     if (msgServerID != null && msgServerID.Equals(service.GUID))
                     {
                         string title = Translation.Get(NwbcTextID.SH_MESSAGE_TYPE_WARNING);
-                        string errorMessage = Translation.Get(NwbcTextID.SH_PARSE_LANDSCAPE_FILE_DOUBLE_UUID, new object[] { accessor.LandscapeFilePath, ((LandscapeServiceNwbc)service).MsgServerID });
+                        string errorMessage = Translation.Get(NwbcTextID.SH_PARSE_LANDSCAPE_FILE_DOUBLE_UUID, new object[] { accessor.LandscapeFilePath, msgServerID });
                         errorMessage = errorMessage + "\n" + Translation.Get(NwbcTextID.SH_NO_CONTENT_TEXT);
                         ShowMessage(title, errorMessage, MessageBoxIcon.Exclamation);
                         Log.Warn("Error while parsing landscape: service contains message server with a same id");
