@@ -1699,10 +1699,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
             {
                 var itemsOfParent = parentNodeToLookIn.ItemsInternal;
 
-                foreach (WorkspaceItem currentWorkspaceItem in itemsOfParent)
+                foreach (WorkspaceItem wsItem in itemsOfParent)
                 {
-                    WorkspaceItem currentWorkspaceItem1 = currentWorkspaceItem;
-                    AssignServiceIdToCurrentItem(ref currentWorkspaceItem1);
+                    WorkspaceItem currentWorkspaceItem = wsItem;
+                    AssignServiceIdToCurrentItem(ref currentWorkspaceItem);
                 }
 
                 // lets go further recursivly
