@@ -22,7 +22,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
 		private const string LandscapeMigrationWrapper = "LandscapeMigration32Wrapper.exe";
 
-		public static string SapGuiMigrationToolPath => SapGuiDirPath + "\\landscape_migration.dll";
+		public static string SapGuiMigrationToolPath => SapGuiDirPath + "\\" + MigrationToolDll;
 
 		public static bool ExecuteLandscapeMigrationCheck()
 		{
@@ -37,7 +37,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 			}
 			try
 			{
-				Log<Ambits.Configuration>.Verbose("Try to start external executable LandscapeMigration32Wrapper.exe");
+				Log<Ambits.Configuration>.Verbose("Try to start external executable " + LandscapeMigrationWrapper);
 				// The SAP GUI directory is quoted so that a path containing spaces reaches the
 				// wrapper as a single argument.
 				ProcessStartInfo processStartInfo = new ProcessStartInfo(LandscapeMigrationWrapper, "\"" + SapGuiDirPath + "\"")
@@ -69,7 +69,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 			}
 			catch (Exception ex)
 			{
-				Log.LogException(ex, "Something went wrong when trying to start external executable to do landscape migration: LandscapeMigration32Wrapper.exe");
+				Log.LogException(ex, "Something went wrong when trying to start external executable to do landscape migration: " + LandscapeMigrationWrapper);
 			}
 			return false;
 		}
