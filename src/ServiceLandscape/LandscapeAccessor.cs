@@ -71,7 +71,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  }
 
  public virtual string LandscapeFilePath {
-                                                                                                                                get { return (string)null; }
+                                                                                                                                get { return null; }
                                                                                                                                 protected internal set { }
                                                                                                                             }
 
@@ -626,10 +626,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  public virtual void Save()
  {
   // update xml document
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + (object) this)
-   }))
+  using (new Footprint<Configuration>("Saving of landscape data into: " + LandscapeFilePath + ", for instance of: " + this))
   {
    try
    {
@@ -646,10 +643,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
      // Records the local time of the last successful write; the field is static and shared by all
      // accessors.
      LastUpdateTimeOfLocalLandscapeFile = DateTime.Now;
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Landscape data was successfully saved to: " + LandscapeFilePath)
-      });
+     Log<Configuration>.Verbose("Landscape data was successfully saved to: " + LandscapeFilePath);
     }
    }
    catch (Exception ex)
@@ -666,57 +660,47 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  private bool UpdateLandscapeXmlDocument()
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) "Update Xml before save"
-   }))
+  using (new Footprint<Configuration>("Update Xml before save"))
   {
    try
    {
     if (LandscapeAsXDocument == null)
      return false;
-    XElement xelLandscape = LandscapeAsXDocument.Element((XName) "Landscape");
+    XElement xelLandscape = LandscapeAsXDocument.Element("Landscape");
     if (xelLandscape == null)
     {
-     xelLandscape = new XElement((XName) "Landscape");
-     LandscapeAsXDocument.Add((object) xelLandscape);
+     xelLandscape = new XElement("Landscape");
+     LandscapeAsXDocument.Add(xelLandscape);
     }
-    xelLandscape.SetAttributeValue((XName) "version", (object) "1");
+    xelLandscape.SetAttributeValue("version", "1");
     // Converted to UTC, and the trailing Z is written literally after seconds, with no fractions.
-    xelLandscape.SetAttributeValue((XName) "updated",
-      (object) DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ssZ"));
-    xelLandscape.SetAttributeValue((XName) "generator", (object) "NWBC 6.5");
+    xelLandscape.SetAttributeValue("updated",
+      DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ssZ"));
+    xelLandscape.SetAttributeValue("generator", "NWBC 6.5");
     // update services
     IList<LandscapeService> services = GetAllServicesToBeSaved();
     if (services != null && services.IsAny())
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Update services, there are: " + (object) services.Count + " services to be saved")
-      });
+     Log<Configuration>.Verbose("Update services, there are: " + services.Count + " services to be saved");
      XElement serviceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Services");
      if (serviceParent == null)
      {
-      serviceParent = new XElement((XName) "Services");
-      xelLandscape.Add((object) serviceParent);
+      serviceParent = new XElement("Services");
+      xelLandscape.Add(serviceParent);
      }
-     foreach (LandscapeService service in (IEnumerable<LandscapeService>) services)
+     foreach (LandscapeService service in services)
       AlignServicePropertiesWithXmlDocument(service, serviceParent);
     }
     // update workspaces
     List<Workspace> saveableWorkspaces = GetAllWorkspacesToBeSaved();
     if (saveableWorkspaces != null && saveableWorkspaces.IsAny())
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("Update workspaces, there are: " + (object) saveableWorkspaces.Count +
-                 " workspaces to be saved")
-      });
+     Log<Configuration>.Verbose("Update workspaces, there are: " + saveableWorkspaces.Count + " workspaces to be saved");
      XElement workspaceParent = this._landscapeAsXDocument.XPathSelectElement("/Landscape/Workspaces");
      if (workspaceParent == null)
      {
-      workspaceParent = new XElement((XName) "Workspaces");
-      xelLandscape.Add((object) workspaceParent);
+      workspaceParent = new XElement("Workspaces");
+      xelLandscape.Add(workspaceParent);
      }
      foreach (Workspace workspace in saveableWorkspaces)
       AppendWorkspacePropertiesToXmlDocument(workspace, workspaceParent);
@@ -730,21 +714,17 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
     {
      if (this is LandscapeGlobal)
      {
-      Log<Configuration>.Verbose(new object[1]
-       {
-        (object) ("Update message servers, there are: " + (object) messageServers.Count() +
-                  " message servers to be saved")
-       });
+      Log<Configuration>.Verbose("Update message servers, there are: " + messageServers.Count() + " message servers to be saved");
       XElement messageserverParent =
        this._landscapeAsXDocument.XPathSelectElement("/Landscape/Messageservers");
       if (messageserverParent == null)
       {
-       messageserverParent = new XElement((XName) "Messageservers");
-       xelLandscape.Add((object) messageserverParent);
+       messageserverParent = new XElement("Messageservers");
+       xelLandscape.Add(messageserverParent);
       }
       foreach (MessageServer messageServer in messageServers)
       {
-       XElement messageserverXml = (XElement) null;
+       XElement messageserverXml = null;
        // A server without a GUID cannot be matched to an existing element, so it is always
        // appended as a new element.
        if (messageServer.GUID.IsSet())
@@ -757,19 +737,19 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
        }
        else
        {
-        parentXdoc = new XElement((XName) "Messageserver");
-        messageserverParent.Add((object) parentXdoc);
+        parentXdoc = new XElement("Messageserver");
+        messageserverParent.Add(parentXdoc);
        }
        if (messageServer.GUID.IsSet())
-        parentXdoc.SetAttributeValue((XName) "uuid", (object) messageServer.GUID);
+        parentXdoc.SetAttributeValue("uuid", messageServer.GUID);
        if (messageServer.Name.IsSet())
-        parentXdoc.SetAttributeValue((XName) "name", (object) messageServer.Name);
+        parentXdoc.SetAttributeValue("name", messageServer.Name);
        if (messageServer.Description.IsSet())
-        parentXdoc.SetAttributeValue((XName) "description", (object) messageServer.Description);
+        parentXdoc.SetAttributeValue("description", messageServer.Description);
        if (messageServer.Host.IsSet())
-        parentXdoc.SetAttributeValue((XName) "host", (object) messageServer.Host);
+        parentXdoc.SetAttributeValue("host", messageServer.Host);
        if (messageServer.Port.IsSet())
-        parentXdoc.SetAttributeValue((XName) "port", (object) messageServer.Port);
+        parentXdoc.SetAttributeValue("port", messageServer.Port);
       }
      }
     }
@@ -916,10 +896,10 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// <summary>
  /// Same rule for child elements: an element with no text stays.
  /// </summary>
- private static void RemoveElementIfItExists(XElement element, string attributeName) {
-  var attrib = element.Element(attributeName);
-  if (attrib != null && !string.IsNullOrEmpty(attrib.Value)) {
-   attrib.Remove();
+ private static void RemoveElementIfItExists(XElement element, string elementName) {
+  var childElement = element.Element(elementName);
+  if (childElement != null && !string.IsNullOrEmpty(childElement.Value)) {
+   childElement.Remove();
   }
  }
 
@@ -1376,11 +1356,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  internal void InitializeBase()
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Trying to call sap gui migration tool from: " +
-              (LandscapeMigrationTool.SapGuiMigrationToolPath))
-   }))
+  using (new Footprint<Configuration>("Trying to call sap gui migration tool from: " + LandscapeMigrationTool.SapGuiMigrationToolPath))
   {
    _workspaces = new List<Workspace>();
    _services = new List<LandscapeService>();
@@ -1388,33 +1364,19 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
 
    if (!SapguiEnvironment.IsWinguiInstalled)
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "Migraiton tool will be not called because SAP GUI is not installed"
-     });
+    Log<Configuration>.Verbose("Migraiton tool will be not called because SAP GUI is not installed");
    }
    else if (ConfigManager.Instance.ReadValue<bool>(ConfigEntry.DontUseSapGuiMigrationTool))
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "Migraiton tool will be not called because of activated property DontUseSapGuiMigrationTool"
-     });
+    Log<Configuration>.Verbose("Migraiton tool will be not called because of activated property DontUseSapGuiMigrationTool");
    }
    else
    {
     try
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) "Execute migration check by SAP GUI migration tool"
-      });
+     Log<Configuration>.Verbose("Execute migration check by SAP GUI migration tool");
      var migrationResult = SAPGUILandscapeTools.ExecuteLandscapeMigrationCheck();
-     Log.Verbose(new object[1]
-      {
-       (object) ("Migration check returns : " + migrationResult.ToString())
-      });
+     Log.Verbose("Migration check returns : " + migrationResult.ToString());
     }
     catch (Exception ex)
     {
@@ -1431,10 +1393,7 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
  /// </summary>
  internal async Task<bool> LoadLandscapeFile() {
   var result = false;
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) ("Load landscape file from: " + LandscapeFilePath)
-   }))
+  using (new Footprint<Configuration>("Load landscape file from: " + LandscapeFilePath))
   {
    try
    {
@@ -1460,27 +1419,17 @@ namespace com.sap.nw.nwbc.config.ServiceLandscape
      }
      else
      {
-      Log<Configuration>.Verbose(new object[1]
-       {
-        (object) ("Ignoring already loaded landscape file from: " + LandscapeFilePath)
-       });
+      Log<Configuration>.Verbose("Ignoring already loaded landscape file from: " + LandscapeFilePath);
      }
     }
     else
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) "Failed to load landscape file, LandscapeAsXDocument is null"
-      });
+     Log<Configuration>.Verbose("Failed to load landscape file, LandscapeAsXDocument is null");
     }
    }
    catch (Exception ex)
    {
-    Log<Configuration>.Error(new object[2]
-     {
-      (object) ("Failed to read landscape file from: " + LandscapeFilePath),
-      (object) ex.Message
-     });
+    Log<Configuration>.Error("Failed to read landscape file from: " + LandscapeFilePath, ex.Message);
    }
   }
 
@@ -1585,10 +1534,7 @@ landscapeFilePath = landscapeFilePath.Trim();
 
  public async Task LoadLandscapeAsXDocument()
  {
-  Log<Configuration>.Verbose(new object[1]
-   {
-    (object) ("Loading of Landscape as XDocument for " + (object) this + ", from: " + LandscapeFilePath)
-   });
+  Log<Configuration>.Verbose("Loading of Landscape as XDocument for " + this + ", from: " + LandscapeFilePath);
   _landscapeAsXDocument = new XDocument();
   try
   {
@@ -1602,10 +1548,7 @@ landscapeFilePath = landscapeFilePath.Trim();
     isCached = NeedsToBeCached(lastModifiedOfDestination, out cachedContent);
    }  
      
-   Log<Configuration>.Verbose(new object[1]
-    {
-     (object) ("    Cache is needed for loaded data: " + (object) isCached)
-    });
+   Log<Configuration>.Verbose("    Cache is needed for loaded data: " + isCached);
    var isUrl = WebUtil.IsUrlDestination(LandscapeFilePath);
    var isUriFile = WebUtil.IsUriFileDestination(LandscapeFilePath);
    var exists = WebUtil.FileExists(LandscapeFilePath);
@@ -1620,35 +1563,23 @@ landscapeFilePath = landscapeFilePath.Trim();
     } else if (cachedContent is string) {
      _landscapeAsXDocument = XDocument.Parse(cachedContent as string);
     }
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape is loaded from cache")
-     });
+    Log<Configuration>.Verbose("    Landscape is loaded from cache");
    }
    else if ((!exists) && !File.Exists(LandscapeFilePath) && (!isUrl && !isUriFile))
    // landscape does not exist, try to create one
    {
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape path: " + LandscapeFilePath + " do not exist, try to create it")
-     });
+    Log<Configuration>.Verbose("    Landscape path: " + LandscapeFilePath + " do not exist, try to create it");
     var directory = Path.GetDirectoryName(LandscapeFilePath);
     if (directory != null && !Directory.Exists(directory)) {
      Directory.CreateDirectory(directory);
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("    Landscape directory: " + directory + " did not exist and was created")
-      });
+     Log<Configuration>.Verbose("    Landscape directory: " + directory + " did not exist and was created");
     }
    }
    else
    {
     if (isUrl) // load landscape data from external destination
     {
-     Log<Configuration>.Verbose(new object[1]
-      {
-       (object) ("    Trying to load Landscape from url destination: " + LandscapeFilePath)
-      });
+     Log<Configuration>.Verbose("    Trying to load Landscape from url destination: " + LandscapeFilePath);
      using (var response = await WebUtil.SendHttpRequestAsync(LandscapeFilePath))
      {
       if (response.IsSuccessful) {
@@ -1657,11 +1588,7 @@ landscapeFilePath = landscapeFilePath.Trim();
        _landscapeAsXDocument = XDocument.Parse(response.ContentString);
        // after we load content we need to cache it 
        // data coming from http don't have lastModified attribute
-       Log<Configuration>.Verbose(new object[1]
-        {
-         (object) ("    Landscape data was loaded from URL destination: " +
-                   LandscapeFilePath)
-        });
+       Log<Configuration>.Verbose("    Landscape data was loaded from URL destination: " + LandscapeFilePath);
        isCached = true;
       }
       else if (response.AbortReason.IsSet())
@@ -1683,26 +1610,22 @@ landscapeFilePath = landscapeFilePath.Trim();
    {
     CfgUtil.UpdateCache(_landscapeAsXDocument.ToString(), LandscapeFilePath,
      lastModifiedOfDestination,
-     CacheManagerType.CfgCacheManager, 3);
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) ("    Landscape data was cached, last modified: " + lastModifiedOfDestination)
-     });
+     CacheManagerType.CfgCacheManager, NumberOfRetries);
+    Log<Configuration>.Verbose("    Landscape data was cached, last modified: " + lastModifiedOfDestination);
    }
   }
   catch (Exception ex)
   {
    Log.LogException(ex, "Failed to get landscape as document from: " + LandscapeFilePath);
-   var str1 = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE, new object[0]);
+   var title = Translation.Get(NwbcTextID.SH_APP_UNEXPECTED_ERROR_TITLE);
    var message = this is LandscapeLocal
     ? Translation.Get(NwbcTextID.SH_LOAD_FILE_FAILED,
-     new object[2] {LandscapeFilePath, ex.Message})
+     LandscapeFilePath, ex.Message)
     : Translation.Get(NwbcTextID.SH_LOAD_LANDSCAPE_FILE_FAILED,
-     new object[2] {LandscapeFilePath, ex.Message});
-   var str2 = message;
+     LandscapeFilePath, ex.Message);
    // Cancel ends the whole client process at once. OK continues with whatever document could be
    // built.
-   if (MessageBox.Show(str2, str1, MessageBoxButtons.OKCancel, MessageBoxIcon.Hand)
+   if (MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Hand)
     .Equals(DialogResult.Cancel))
    {
     Log.Warn("Current process was canceled by user");
@@ -1718,11 +1641,7 @@ landscapeFilePath = landscapeFilePath.Trim();
    {
     XElement xElement = new XElement("Landscape");
     _landscapeAsXDocument.Add(xElement);
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object)
-      "    LandscapeXDocument was not loaded but created as empty XDocument with root element"
-     });
+    Log<Configuration>.Verbose("    LandscapeXDocument was not loaded but created as empty XDocument with root element");
    }
 
    // The Local workspace is added only when the document has no workspace at all; any existing
@@ -1736,15 +1655,9 @@ landscapeFilePath = landscapeFilePath.Trim();
     if (!WebUtil.IsUrlDestination(LandscapeFilePath) && CfgUtil.IsFileAccessible(LandscapeFilePath))
     {
      _landscapeAsXDocument.Save(LandscapeFilePath);
-     Log.Verbose(new object[1]
-      {
-       (object) ("Landscape file : " + LandscapeFilePath + " was saved")
-      });
+     Log.Verbose("Landscape file : " + LandscapeFilePath + " was saved");
     }
-    Log<Configuration>.Verbose(new object[1]
-     {
-      (object) "    Local workspace added into landscape file"
-     });
+    Log<Configuration>.Verbose("    Local workspace added into landscape file");
    }
   }
  }
@@ -1764,30 +1677,29 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 /// </summary>
                                 private bool LoadXmlFile()
  {
-  Log<Configuration>.Verbose((object) ("    Trying to load Landscape from: " + LandscapeFilePath));
+  Log<Configuration>.Verbose("    Trying to load Landscape from: " + LandscapeFilePath);
   if (SystemUtil.IsFileNameSecure(LandscapeFilePath))
   {
-   const int attempts = 3;
-   for (int index = 1; index <= attempts; ++index)
+   for (int index = 1; index <= NumberOfRetries; ++index)
    {
     try
     {
      FileStream fileStream = new FileStream(LandscapeFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-     StreamReader streamReader = new StreamReader((Stream) fileStream);
+     StreamReader streamReader = new StreamReader(fileStream);
      // Disposing the reader also closes the underlying FileStream.
      using (streamReader)
      {
-      _landscapeAsXDocument = XDocument.Load((TextReader) streamReader);
+      _landscapeAsXDocument = XDocument.Load(streamReader);
       return true;
      }
     }
-    catch (IOException ex) when (index <= attempts)
+    catch (IOException ex) when (index <= NumberOfRetries)
     {
-     Log.Warn("It was not possible to load file : " + LandscapeFilePath, (Exception) ex);
+     Log.Warn("It was not possible to load file : " + LandscapeFilePath, ex);
      Thread.Sleep(LandscapeAccessor.DelayOnRetry);
     }
    }
-   Log<Configuration>.Verbose((object) ("    Landscape data was loaded from : " + LandscapeFilePath));
+   Log<Configuration>.Verbose("    Landscape data was loaded from : " + LandscapeFilePath);
   }
   return false;
  }
@@ -1807,10 +1719,10 @@ landscapeFilePath = landscapeFilePath.Trim();
                                         return false;
 
                                     foreach (var item in workspaceXmlItems) {
-                                        var guidAttribute = item.Attribute("name");
+                                        var nameAttribute = item.Attribute("name");
 
-                                        if (guidAttribute != null) {
-                                            var name = guidAttribute.Value;
+                                        if (nameAttribute != null) {
+                                            var name = nameAttribute.Value;
                                             // The Local workspace is found by its name attribute,
                                             // compared case-insensitively; the uuid plays no part.
                                             if (name.IsSet() && (name.ToLowerInvariant().Equals("local"))) {
@@ -1860,10 +1772,7 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 /// </summary>
                                 protected async Task LoadIniSystemsAsLandscapeServices(string iniPath)
  {
-  using (new Footprint<Configuration>(new object[1]
-   {
-    (object) "Load ini file systems, convert them into landscape format"
-   }))
+  using (new Footprint<Configuration>("Load ini file systems, convert them into landscape format"))
   {
    try
    {
@@ -1918,7 +1827,7 @@ landscapeFilePath = landscapeFilePath.Trim();
         lsObject.RouterID = router.GUID;
        }
       }
-      Log.Verbose((object) ("Following system converted into landscape configurationObject and added into landscape: " + (object) lsObject));
+      Log.Verbose("Following system converted into landscape configurationObject and added into landscape: " + lsObject);
       LandscapeLocal.Instance.Services.Add(lsObject);
 
       // When a logon tree file exists, the tree decides where systems appear, so imported services
@@ -1942,10 +1851,7 @@ landscapeFilePath = landscapeFilePath.Trim();
                                 }
 
                                 protected async Task LoadIniShortcutsAsLandscapeServices(string iniPath) {
-                                    using (new Footprint<Configuration>(new object[1]
-                    {
-                     (object) "Load ini file shortcuts, convert them into landscape format"
-                    }))
+                                    using (new Footprint<Configuration>("Load ini file shortcuts, convert them into landscape format"))
   {
    try
    {
@@ -1975,8 +1881,8 @@ landscapeFilePath = landscapeFilePath.Trim();
        Type = NwbcConnectionTypeID.SAPGUI_SHORTCUT,
        ToBeSaved = true
       };
-      Log.Verbose((object) ("Following system converted into landscape service and added into landscape: " +
-                  lsObject.Name));
+      Log.Verbose("Following system converted into landscape service and added into landscape: " +
+                  lsObject.Name);
       LandscapeLocal.Instance.Services.Add(lsObject);
 
       if (LandscapeLocal.Instance.ExistSapLogonTree() == false) {
